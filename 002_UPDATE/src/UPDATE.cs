@@ -34,7 +34,7 @@ namespace UPDATE
 
         //卸载安装文件配置
         readonly string msi_setup = @"C:\msiexec.exe";
-        readonly string alarm_setup = @"C:\setup.msi";
+        readonly string alarm_setup = "C:/setup.msi";
         readonly string win_MSI_setup = @"C:\Windows\System32\msiexec.exe";
         string Password;
 
@@ -489,7 +489,7 @@ namespace UPDATE
                 //移除最后一条
                 this.Invoke(new Action(() =>
                 {
-                    ListBox_update.Items.RemoveAt(ListBoxItemCount - 1);
+                    if (ListBoxItemCount == ListBox_update.Items.Count) ListBox_update.Items.RemoveAt(ListBoxItemCount - 1);
                 }));
 
                 //BILISTBOX滚动条到最后显示
