@@ -42,7 +42,7 @@ namespace Matrix220
             this.Btn_Matrix14 = new System.Windows.Forms.Button();
             this.Btn_Matrix15 = new System.Windows.Forms.Button();
             this.Btn_Matrix16 = new System.Windows.Forms.Button();
-            this.RTB_Log = new System.Windows.Forms.RichTextBox();
+            this.ListView_Log = new System.Windows.Forms.ListView();
             this.SuspendLayout();
             // 
             // Btn_Matrix1
@@ -199,21 +199,22 @@ namespace Matrix220
             this.Btn_Matrix16.UseVisualStyleBackColor = true;
             this.Btn_Matrix16.Click += new System.EventHandler(this.Btn_Matrix16_Click);
             // 
-            // RTB_Log
+            // ListView_Log
             // 
-            this.RTB_Log.Location = new System.Drawing.Point(12, 104);
-            this.RTB_Log.Name = "RTB_Log";
-            this.RTB_Log.ReadOnly = true;
-            this.RTB_Log.Size = new System.Drawing.Size(820, 400);
-            this.RTB_Log.TabIndex = 14;
-            this.RTB_Log.Text = "";
+            this.ListView_Log.Columns.Add("", 800);
+            this.ListView_Log.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.None;
+            this.ListView_Log.Location = new System.Drawing.Point(12, 104);
+            this.ListView_Log.Name = "ListView_Log";
+            this.ListView_Log.Size = new System.Drawing.Size(820, 400);
+            this.ListView_Log.TabIndex = 14;
+            this.ListView_Log.View = System.Windows.Forms.View.Details;
             // 
             // Matrix220
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(844, 516);
-            this.Controls.Add(this.RTB_Log);
+            this.Controls.Add(this.ListView_Log);
             this.Controls.Add(this.Btn_Matrix1);
             this.Controls.Add(this.Btn_Matrix2);
             this.Controls.Add(this.Btn_Matrix5);
@@ -255,6 +256,6 @@ namespace Matrix220
         private System.Windows.Forms.Button Btn_Matrix14;
         private System.Windows.Forms.Button Btn_Matrix15;
         private System.Windows.Forms.Button Btn_Matrix16;
-        private System.Windows.Forms.RichTextBox RTB_Log;
+        private System.Windows.Forms.ListView ListView_Log;
     }
 }

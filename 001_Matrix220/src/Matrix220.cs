@@ -82,10 +82,7 @@ namespace Matrix220
         {
             this.Invoke(new Action(() =>
             {
-                RTB_Log.SelectionStart = RTB_Log.TextLength;
-                RTB_Log.SelectionColor = color;
-                RTB_Log.AppendText(Value + "  " + DateTime.Now.ToString() + "\n");
-                RTB_Log.ScrollToCaret();
+                ListView_Log.Items.Add(new ListViewItem(Value + "  " + DateTime.Now.ToString()) { ForeColor = color }).EnsureVisible();
             }));
         }
 
