@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Xunit.Runners;
 
@@ -10,6 +11,9 @@ namespace Tests
     /// </summary>
     static class Runner
     {
+        [DllImport("libc")]
+        static extern void _exit(int status);
+
         static int Main()
         {
             object output = new object();
@@ -22,7 +26,10 @@ namespace Tests
             runner.Start(parallel: false);
             done.WaitOne();
             Console.WriteLine((result.TotalTests - result.TestsFailed - result.TestsSkipped) + " passed, " + result.TestsFailed + " failed");
-            Environment.Exit(result.TestsFailed == 0 && result.TotalTests > 0 ? 0 : 1);
+            Console.Out.Flush();
+            // Mono's own shutdown after Windows Forms and GDI+ may crash and hang in its crash
+            // reporter, so the process ends at once with the tests' status.
+            _exit(result.TestsFailed == 0 && result.TotalTests > 0 ? 0 : 1);
             return 0;
         }
     }
