@@ -5,6 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -110,7 +111,7 @@ namespace Tests
     public class MainWindowCollection : ICollectionFixture<MainWindow> { }
 
     [Collection("Matrix220")]
-    public class MatrixTests
+    public class MatrixTests : IDisposable
     {
         readonly MainWindow main;
 
@@ -118,6 +119,15 @@ namespace Tests
         {
             this.main = main;
         }
+
+        /// <summary>Closes every window a test opened, so that the next test's clicks open new ones.</summary>
+        public void Dispose() => main.Ui(() =>
+        {
+            foreach (Form window in Application.OpenForms.Cast<Form>().Where(f => f.Name.StartsWith("Debug_Matrix_")).ToArray())
+            {
+                window.Close();
+            }
+        });
 
         [Fact]
         public void Each_button_opens_its_window_on_the_folder_read_from_config_ini()
@@ -162,6 +172,28 @@ namespace Tests
             {
                 Assert.Contains("unchanged", main.List(windows[n]));
             }
+
+            // A folder that loses its last file empties the list.
+            foreach (int n in MainWindow.Windows)
+            {
+                foreach (string file in Directory.GetFiles(main.ImagePath(n)))
+                {
+                    File.Delete(file);
+                }
+            }
+            foreach (int n in MainWindow.Windows)
+            {
+                MainWindow.Until(() => main.List(windows[n]).Length == 0, "window " + n + " empties its list");
+            }
+
+            // A folder chosen while the window is open is watched at once.
+            foreach (int n in MainWindow.Windows)
+            {
+                string folder = Directory.CreateDirectory(Path.Combine(main.Folder(n), "switched")).FullName;
+                MainWindow.Picture(Path.Combine(folder, "a_b_c_d_000.bmp"), 40);
+                main.SetImagePath(n, folder);
+            }
+            Shows(windows, n => new[] { "a_b_c_d_000.bmp" }, Color.Red);
         }
 
         /// <summary>Opens every window on a new folder of its own that holds one picture.</summary>
@@ -204,6 +236,9 @@ namespace Tests
         [Fact]
         public void Save_rewrites_only_the_windows_own_line_of_config_ini()
         {
+            // The windows keep 64 lines of config.ini; a file of exactly 64 keeps its last one.
+            string[] config = File.ReadAllLines(main.ConfigPath);
+            File.WriteAllLines(main.ConfigPath, config.Concat(Enumerable.Range(config.Length, 64 - config.Length).Select(i => "line" + i + "=" + i)));
             foreach (int n in MainWindow.Windows)
             {
                 string folder = Directory.CreateDirectory(Path.Combine(main.Folder(n), "saved")).FullName;
@@ -213,12 +248,13 @@ namespace Tests
                 main.Ui(() => MainWindow.Get<Button>(window, "Btn_IMGPath1").PerformClick());
                 string[] expected = before.Select(line => line.Split('=')[0] == MainWindow.Key(n) ? MainWindow.Key(n) + "=" + folder : line).ToArray();
                 Assert.NotEqual(before, expected);
+                Assert.Equal(64, expected.Length);
                 Assert.Equal(expected, File.ReadAllLines(main.ConfigPath));
             }
         }
 
         [Fact]
-        public void Minimise_and_hide_and_a_hidden_window_is_not_refreshed()
+        public void Minimise_and_hide_and_a_hidden_window_is_not_refreshed_until_shown_again()
         {
             Dictionary<int, Form> windows = OpenOn("hide", "a_b_c_d_001.bmp", 32);
             Shows(windows, n => new[] { "a_b_c_d_001.bmp" }, Color.Lime);
@@ -234,6 +270,33 @@ namespace Tests
             foreach (int n in MainWindow.Windows)
             {
                 Assert.Equal(new[] { "a_b_c_d_001.bmp" }, main.List(windows[n]));
+            }
+
+            // The button shows the hidden window again, which then lists what changed meanwhile.
+            foreach (int n in MainWindow.Windows)
+            {
+                Assert.Same(windows[n], main.Open(n));
+                Assert.True(main.Ui(() => windows[n].Visible));
+            }
+            Shows(windows, n => new DirectoryInfo(main.ImagePath(n)).GetFiles().Select(f => f.Name).Reverse().ToArray(), Color.Lime);
+        }
+
+        [Fact]
+        public void A_closed_window_stops_watching_and_the_button_opens_a_new_one()
+        {
+            Dictionary<int, Form> windows = OpenOn("close", "a_b_c_d_001.bmp", 32);
+            Shows(windows, n => new[] { "a_b_c_d_001.bmp" }, Color.Lime);
+            foreach (int n in MainWindow.Windows)
+            {
+                main.Ui(() => windows[n].Close());
+                Directory.Delete(main.ImagePath(n), true);
+            }
+            // A window that still watched its folder would report it missing.
+            Thread.Sleep(1500);
+            foreach (int n in MainWindow.Windows)
+            {
+                Assert.DoesNotContain(main.RedLines(), line => line.Contains(main.ImagePath(n)));
+                Assert.NotSame(windows[n], main.Open(n));
             }
         }
 
@@ -275,6 +338,7 @@ namespace Tests
                 File.Delete(Path.Combine(folder, "short_name.bmp"));
                 File.WriteAllText(Path.Combine(folder, "a_b_c_d_000.bmp"), "not a picture");
                 MainWindow.Until(() => main.RedLines().Length > errors, "window " + n + " reports an unreadable picture");
+                Assert.DoesNotContain(Path.Combine(folder, "a_b_c_d_000.bmp"), OpenFiles());
                 main.Ui(() => MainWindow.Get<Button>(window, "Btn_Close").PerformClick());
             }
         }
@@ -286,9 +350,16 @@ namespace Tests
             {
                 main.SetImagePath(n, main.Folder(n));
                 Form window = main.Open(n);
-                main.Form.BeginInvoke(new Action(() => MainWindow.Get<Button>(window, "Btn_Select1").PerformClick()));
-                Form dialog = null;
-                MainWindow.Until(() => (dialog = main.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal))) != null, "window " + n + "'s folder dialog opens");
+                MainWindow.Until(() => main.Ui(() => MainWindow.Get<TextBox>(window, "TB_IMGPath").Text) == main.Folder(n), "window " + n + " shows its folder");
+
+                // Cancelling the dialog keeps the folder.
+                Form dialog = Dialog(window, n);
+                main.Ui(() => All(dialog).OfType<Button>().Single(b => b.Text == "Cancel").PerformClick());
+                MainWindow.Until(() => main.Ui(() => !Application.OpenForms.Cast<Form>().Any(f => f.Modal)), "window " + n + "'s folder dialog closes");
+                Assert.Equal(main.Folder(n), main.ImagePath(n));
+                Assert.Equal(main.Folder(n), main.Ui(() => MainWindow.Get<TextBox>(window, "TB_IMGPath").Text));
+
+                dialog = Dialog(window, n);
                 string chosen = main.Ui(() =>
                 {
                     // The user picks the first folder in the dialog's tree and presses OK.
@@ -305,6 +376,26 @@ namespace Tests
             }
         }
 
+        /// <summary>Presses 选择路径 and returns the folder dialog it opens.</summary>
+        Form Dialog(Form window, int n)
+        {
+            main.Form.BeginInvoke(new Action(() => MainWindow.Get<Button>(window, "Btn_Select1").PerformClick()));
+            Form dialog = null;
+            MainWindow.Until(() => (dialog = main.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal))) != null, "window " + n + "'s folder dialog opens");
+            return dialog;
+        }
+
         static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        [DllImport("libc")]
+        static extern int readlink(string path, byte[] buffer, int size);
+
+        /// <summary>The files this process holds open.</summary>
+        static string[] OpenFiles() => Directory.GetFiles("/proc/self/fd").Select(fd =>
+        {
+            byte[] buffer = new byte[4096];
+            int length = readlink(fd, buffer, buffer.Length);
+            return length > 0 ? System.Text.Encoding.UTF8.GetString(buffer, 0, length) : "";
+        }).ToArray();
     }
 }

@@ -83,7 +83,7 @@ namespace Matrix220
                 TB_IMGPath.Text = matrix220.IMAGE1_Path;
             }));
 
-            Thread main_thread_Matrix_Image = new Thread(Matrix_Image);
+            Thread main_thread_Matrix_Image = new Thread(Matrix_Image) { IsBackground = true };
             main_thread_Matrix_Image.Start();
         }
         private void Btn_Mini_Click(object sender, EventArgs e)
@@ -95,7 +95,8 @@ namespace Matrix220
         }
 
         /// <summary>
-        /// Hides the window instead of closing it, and pauses list updates through ShowSelect.
+        /// Hides the window instead of closing it, and pauses list updates through ShowSelect
+        /// until the window is shown again.
         /// </summary>
         private void Btn_Close_Click(object sender, EventArgs e)
         {
@@ -103,13 +104,17 @@ namespace Matrix220
             this.Hide();
         }
 
+        private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+        {
+            ShowSelect = Visible;
+        }
+
         /// <summary>
-        /// Cancelling the dialog sets the path to null, and that value is also stored on the main
-        /// form.
+        /// Cancelling the dialog keeps the current path, here and on the main form.
         /// </summary>
         private void Btn_Select1_Click(object sender, EventArgs e)
         {
-            string path = null;
+            string path = matrix220.IMAGE1_Path;
             FolderBrowserDialog folder = new FolderBrowserDialog();
             if (folder.ShowDialog() == DialogResult.OK)
             {
@@ -179,7 +184,7 @@ namespace Matrix220
                     {
                         break;
                     }
-                    else if (IMGPath_configs[i + 1] == null)
+                    else if (i + 1 == IMGPath_configs.Length || IMGPath_configs[i + 1] == null)
                     {
                         writer2.Write(IMGPath_configs[i]);
                     }
@@ -199,10 +204,11 @@ namespace Matrix220
         }
 
         /// <summary>
-        /// Polls the folder on a worker thread. The folder path is read once at start, so a path
-        /// chosen later is not watched until the form is reopened. The list is rebuilt only when
-        /// the file count or any name at the same index differs from the previous pass. A failed
-        /// folder read backs off to 30 s; otherwise each pass sleeps 200 ms twice, so about 400 ms.
+        /// Polls the folder on a background thread until the window is closed. The folder path is
+        /// read on each pass, so a path chosen later is watched at once. The list is rebuilt only
+        /// when the file count or any name at the same index differs from the previous pass. A
+        /// failed folder read backs off to 30 s; otherwise each pass sleeps 200 ms twice, so about
+        /// 400 ms.
         /// </summary>
         private void Matrix_Image()
         {
@@ -212,10 +218,11 @@ namespace Matrix220
             DirectoryInfo dir = null;
             FileInfo[] oldfiles = null;
             FileInfo[] files = null;
-            while (true)
+            while (!IsDisposed)
             {
                 try
                 {
+                    path = matrix220.IMAGE1_Path;
                     dir = new DirectoryInfo(path);
                     files = dir.GetFiles();
                     SleepTime = 200;
@@ -230,7 +237,8 @@ namespace Matrix220
                 Thread.Sleep(SleepTime);
                 if (files.Length == 0)
                 {
-                    tryAgain1 = true;
+                    // An empty folder is a change only when the last pass listed files.
+                    tryAgain1 = oldfiles == null || oldfiles.Length == 0;
                 }
                 for (int i = 0; i < files.Length; i++)
                 {
@@ -259,9 +267,9 @@ namespace Matrix220
                 // unchanged folder causes no UI work.
                 if (!tryAgain1)
                 {
-                    // While the window is hidden, no list updates are made. The snapshot still
-                    // advances below, so changes made while hidden do not trigger a refresh when
-                    // it is shown again.
+                    // While the window is hidden, no list updates are made. The snapshot does not
+                    // advance either, so changes made while hidden are shown once it is shown
+                    // again.
                     if (!ShowSelect)
                     {
                         Thread.Sleep(SleepTime);
@@ -310,6 +318,10 @@ namespace Matrix220
         /// </summary>
         private void listBox_Matrix_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (listBox_Matrix.SelectedItem == null)
+            {
+                return;
+            }
             string FileName = listBox_Matrix.SelectedItem.ToString();
             string PATH = matrix220.IMAGE1_Path + @"\" + FileName;
             Bitmap bitmap = null;
@@ -330,13 +342,15 @@ namespace Matrix220
                 filelength = (int)fs.Length;
                 Byte[] image = new Byte[filelength];
                 fs.Read(image, 0, filelength);
-                // The image is decoded from the same stream after the whole file has been read
-                // into the array.
-                System.Drawing.Image result = System.Drawing.Image.FromStream(fs);
                 fs.Close();
-                // Copying into a new Bitmap lets the display outlive the closed stream.
+                // The image is decoded from the array that holds the whole file, so the file is
+                // closed before a picture that fails to decode is reported.
+                System.Drawing.Image result = System.Drawing.Image.FromStream(new MemoryStream(image));
+                // Copying into a new Bitmap lets the display outlive the decoded image.
                 bitmap = new Bitmap(result);
+                result.Dispose();
 
+                pictureBox_Matrix.BackgroundImage?.Dispose();
                 pictureBox_Matrix.BackgroundImage = bitmap;
                 if (SendResult.ToLower() == "000.bmp")
                 {

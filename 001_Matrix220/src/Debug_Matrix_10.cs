@@ -84,7 +84,7 @@ namespace Matrix220
                 this.TB_IMGPath.Text = matrix220.IMAGE10_Path;
             }));
             //Cross-Thread Safe
-            Thread thread_1 = new Thread(Matrix_Image);
+            Thread thread_1 = new Thread(Matrix_Image) { IsBackground = true };
             thread_1.Start();
         }
 
@@ -105,16 +105,21 @@ namespace Matrix220
             this.Hide();
         }
 
+        private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+        {
+            ShowSelect = Visible;
+        }
+
         private void Btn_Select1_Click(object sender, EventArgs e)
         {
-            string rootpath = null;
+            string rootpath = matrix220.IMAGE10_Path;
             FolderBrowserDialog path = new FolderBrowserDialog();
             if (path.ShowDialog() == DialogResult.OK)
             {
                 rootpath = path.SelectedPath;
             }
-            // If the dialog is cancelled, rootpath stays null, and that value is copied into the
-            // text box and the shared path.
+            // If the dialog is cancelled, rootpath keeps the shared path, so the text box and the
+            // shared path stay as they were.
             this.TB_IMGPath.Text = rootpath;
             matrix220.IMAGE10_Path = this.TB_IMGPath.Text;
         }
@@ -178,7 +183,7 @@ namespace Matrix220
                     }
                     // The last line is written without a newline, so the file does not gain a
                     // blank line at the end.
-                    if (arry_iniFoxTong[a + 1] == null)
+                    if (a + 1 == arry_iniFoxTong.Length || arry_iniFoxTong[a + 1] == null)
                     {
                         sw.Write(arry_iniFoxTong[a]);
                     }
@@ -201,16 +206,17 @@ namespace Matrix220
             int time1 = 200;
             bool first_in = false;
             bool result = false;
-            // The path is read once, so a folder chosen later does not change what this loop
-            // watches.
+            // The path is read on each pass, so a folder chosen later is watched at once. The
+            // loop ends when the window is closed.
             string IMAGE10_Path = matrix220.IMAGE10_Path;
             DirectoryInfo file = null;
             FileInfo[] files = null;
             FileInfo[] file_ago = null;
-            while (true)
+            while (!IsDisposed)
             {
                 try
                 {
+                    IMAGE10_Path = matrix220.IMAGE10_Path;
                     file = new DirectoryInfo(IMAGE10_Path);
                     //获取指定路径下面的所有文件
                     files = file.GetFiles();
@@ -228,7 +234,8 @@ namespace Matrix220
                 Thread.Sleep(time1);
                 if (files.Length == 0)
                 {
-                    result = true;
+                    // Empty is a change only when the last snapshot held files.
+                    result = file_ago == null || file_ago.Length == 0;
                 }
                 // A pass counts as unchanged only if the file count and every name, in order,
                 // match the last snapshot. On the first pass first_in is false, so the list is
@@ -332,12 +339,14 @@ namespace Matrix220
                 filelength = (int)fs.Length; //获得文件长度 
                 Byte[] image = new Byte[filelength]; //建立一个字节数组 
                 fs.Read(image, 0, filelength); //按字节流读取 
-                // Wrap the decoded image in a new Bitmap. GDI+ needs the source stream to stay
-                // open for an Image made from it, and the copy lets the stream be closed on the
-                // line above.
-                System.Drawing.Image result = System.Drawing.Image.FromStream(fs);
                 fs.Close();
+                // Wrap the decoded image in a new Bitmap. GDI+ needs the source stream to stay
+                // open for an Image made from it, and the copy lets the decoded image be released
+                // on the line below.
+                System.Drawing.Image result = System.Drawing.Image.FromStream(new MemoryStream(image));
                 origImage = new Bitmap(result);
+                result.Dispose();
+                this.pictureBox_Matrix.BackgroundImage?.Dispose();
                 this.pictureBox_Matrix.BackgroundImage = origImage;
                 // Only the code "000.bmp" turns the frame red; every other code turns it green.
                 // The comparison ignores case.

@@ -87,7 +87,7 @@ namespace Matrix220
                 TB_IMGPath.Text = matrix220.IMAGE11_Path;
             }));
 
-            Thread Thread_Matrix_Image = new Thread(Matrix_Image);
+            Thread Thread_Matrix_Image = new Thread(Matrix_Image) { IsBackground = true };
             Thread_Matrix_Image.Start();
         }
 
@@ -107,10 +107,15 @@ namespace Matrix220
             this.Hide();
         }
 
+        private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+        {
+            ShowSelect = Visible;
+        }
+
         private bool ShowSelect;
         /// <summary>
         /// This only changes the path in memory; config.ini changes only when the operator saves.
-        /// The running watcher keeps the path it read when it started.
+        /// The running watcher reads the new path on its next pass.
         /// </summary>
         private void Btn_Select1_Click(object sender, EventArgs e)
         {
@@ -192,7 +197,7 @@ namespace Matrix220
 
                     // The last line is written without a newline, so repeated saves do not add a
                     // trailing line break.
-                    if (line_buffer_n[i + 1] == null)
+                    if (i + 1 == line_buffer_n.Length || line_buffer_n[i + 1] == null)
                     {
                         StreamWriter_1.Write(line_buffer_n[i]);
                     }
@@ -223,18 +228,19 @@ namespace Matrix220
             bool First_Compar_Flag = false;
             bool Compar_Flag = false;
 
-            // The path is read once here, so a later change of IMAGE11_Path is not seen by this
-            // loop.
+            // The path is read again on each pass, so a later change of IMAGE11_Path is seen at
+            // once. The loop ends when the window is closed.
             string path = matrix220.IMAGE11_Path;
             DirectoryInfo theFolder = null;
             FileInfo[] fileInfo = null;
 
             FileInfo[] Last_fileInfo = null;                                                                            //记录上一次的图片文件名
 
-            while (true)
+            while (!IsDisposed)
             {
                 try
                 {
+                    path = matrix220.IMAGE11_Path;
                     theFolder = new DirectoryInfo(path);
                     fileInfo = theFolder.GetFiles();                                                                          //获取文件名列表
                     ReadPictur_thread_slee = 200;
@@ -250,10 +256,10 @@ namespace Matrix220
                 Thread.Sleep(ReadPictur_thread_slee);
 
                 // An empty folder leaves Compar_Flag true, so the list is not redrawn on that
-                // pass.
+                // pass, unless the last pass listed files.
                 if (fileInfo.Length == 0)
                 {
-                    Compar_Flag = true;
+                    Compar_Flag = Last_fileInfo == null || Last_fileInfo.Length == 0;
                 }
 
                 // Names are compared index by index with the previous pass, and any difference in
@@ -367,12 +373,14 @@ namespace Matrix220
 
                 Byte[] image = new Byte[filelength];
                 fs.Read(image, 0, filelength);
-
-                System.Drawing.Image result = System.Drawing.Image.FromStream(fs);
                 fs.Close();
+
+                System.Drawing.Image result = System.Drawing.Image.FromStream(new MemoryStream(image));
                 // The image is copied into a new Bitmap so that the display does not depend on the
-                // file stream after it is closed.
+                // decoded image after it is released.
                 bitmap_r = new Bitmap(result);
+                result.Dispose();
+                pictureBox_Matrix.BackgroundImage?.Dispose();
                 pictureBox_Matrix.BackgroundImage = bitmap_r;
 
                 if (str_read_4.ToLower() == "000.bmp")

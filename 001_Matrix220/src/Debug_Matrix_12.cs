@@ -73,7 +73,7 @@ namespace Matrix220
                 TB_IMGPath.Text = matrix220.IMAGE12_Path;
             }));
 
-            Thread Matrix_Thread2 = new Thread(new ThreadStart(Matrix_Image));
+            Thread Matrix_Thread2 = new Thread(new ThreadStart(Matrix_Image)) { IsBackground = true };
             Matrix_Thread2.Start();
         }
         //最小化按钮
@@ -90,18 +90,23 @@ namespace Matrix220
             this.ShowSelect = false;
             this.Hide();
         }
+        //显示窗体
+        private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+        {
+            this.ShowSelect = this.Visible;
+        }
 
         //图片路径
         private void Btn_Select1_Click(object sender, EventArgs e)
         {
-            string path = null;
+            string path = matrix220.IMAGE12_Path;
             FolderBrowserDialog folder = new FolderBrowserDialog();
             if (folder.ShowDialog() == DialogResult.OK)
             {
                 path = folder.SelectedPath;
             }
-            // If the dialog is cancelled, path stays null, so both the box and IMAGE12_Path are
-            // cleared.
+            // If the dialog is cancelled, path keeps IMAGE12_Path, so the box and IMAGE12_Path
+            // stay as they were.
             TB_IMGPath.Text = path;
             matrix220.IMAGE12_Path = TB_IMGPath.Text;
         }
@@ -163,9 +168,9 @@ namespace Matrix220
                     {
                         break;
                     }
-                    // The last slot has no index i + 1, so a file that fills all 64 slots makes
-                    // this read go out of range and the catch ends the write early.
-                    if (strArray[i + 1] == null)
+                    // The last slot has no index i + 1, so in a file that fills all 64 slots it
+                    // is the last line.
+                    if (i + 1 == strArray.Length || strArray[i + 1] == null)
                     {
                         // The last line is written with no line break, so the file does not end in
                         // an empty line.
@@ -191,16 +196,17 @@ namespace Matrix220
             int ms = 200;
             bool Cmd_Flag = false;
             bool Now_Flag = false;
-            // The path is read once when the thread starts, so a folder chosen later is not
-            // watched by this loop, while the image loader already uses the new path.
+            // The path is read on each scan, so a folder chosen later is watched at once, as the
+            // image loader uses it. The loop ends when the window is closed.
             string path = matrix220.IMAGE12_Path;
             DirectoryInfo theFolder = null;
             FileInfo[] thefileInfo = null;
             FileInfo[] thefileInfo_cmp = null;
-            while (true)
+            while (!IsDisposed)
             {
                 try
                 {
+                    path = matrix220.IMAGE12_Path;
                     theFolder = new DirectoryInfo(path);
                     thefileInfo = theFolder.GetFiles();
                     ms = 200;//默认200ms查询
@@ -216,10 +222,11 @@ namespace Matrix220
                 }
                 Thread.Sleep(ms);
                 // An empty folder never enters the loop below, so Now_Flag is set here to keep the
-                // list from being cleared again on every scan.
+                // list from being cleared again on every scan; the list is still cleared once
+                // when the last scan listed files.
                 if (thefileInfo.Length == 0)
                 {
-                    Now_Flag = true;
+                    Now_Flag = thefileInfo_cmp == null || thefileInfo_cmp.Length == 0;
                 }
                 for (int i = 0; i < thefileInfo.Length; i++)
                 {
@@ -251,9 +258,9 @@ namespace Matrix220
                 }
                 if (Now_Flag == false)
                 {
-                    // While the window is hidden no refresh is made, but the snapshot below is
-                    // still taken; changes made while hidden therefore do not show when it is
-                    // shown again.
+                    // While the window is hidden no refresh is made, and the snapshot below is
+                    // not taken; changes made while hidden therefore show when it is shown
+                    // again.
                     if (this.ShowSelect == false)//在最前面且需要在更改窗口使用跳出
                     {
                         Thread.Sleep(ms);
@@ -325,13 +332,15 @@ namespace Matrix220
                 int filelength = 0;
                 filelength = (int)fs.Length;//获得文件长度
                 Byte[] image = new Byte[filelength];//建立一个字节数组
-                // This read moves the stream to its end, and FromStream then reads from that point
-                // rather than from the start.
+                // This read moves the stream to its end, so FromStream decodes the bytes read
+                // rather than the stream.
                 fs.Read(image, 0, filelength);//按字节流读取
-                System.Drawing.Image result1 = System.Drawing.Image.FromStream(fs);
                 fs.Close();
+                System.Drawing.Image result1 = System.Drawing.Image.FromStream(new MemoryStream(image));
                 objBitmap = new Bitmap(result1);
+                result1.Dispose();
 
+                pictureBox_Matrix.BackgroundImage?.Dispose();
                 pictureBox_Matrix.BackgroundImage = objBitmap;
 
                 //触发大组显示状态

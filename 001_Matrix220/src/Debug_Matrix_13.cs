@@ -99,7 +99,7 @@ namespace Matrix220
                 TB_IMGPath.Text = matrix220.IMAGE13_Path;
             }));
 
-            Thread tt = new Thread(Matrix_Image);
+            Thread tt = new Thread(Matrix_Image) { IsBackground = true };
             tt.Start();
         }
 
@@ -129,6 +129,14 @@ namespace Matrix220
 
             //隐藏窗口
             this.Hide();
+        }
+
+        /// <summary>
+        /// 显示或隐藏窗口：显示时恢复刷新列表
+        /// </summary>
+        private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+        {
+            ShowSelect = Visible;
         }
 
 
@@ -209,7 +217,7 @@ namespace Matrix220
                     }
                     // The last line is written without a newline, so each save does not add an
                     // empty line at the end.
-                    if (str[i + 1] == null)
+                    if (i + 1 == str.Length || str[i + 1] == null)
                     {
                         sw.Write(str[i]);
                     }
@@ -233,7 +241,8 @@ namespace Matrix220
         /// </summary>
         private void Matrix_Image()
         {
-            // Polls every 200 ms normally and every 30 s after the folder cannot be read.
+            // Polls every 200 ms normally and every 30 s after the folder cannot be read, reading
+            // the path on each pass, until the window is closed.
             int sleep_time = 200;
             bool First = false;
             bool empty = false;
@@ -242,10 +251,11 @@ namespace Matrix220
             FileInfo[] files = null;
             FileInfo[] files1 = null;
 
-            while (true)
+            while (!IsDisposed)
             {
                 try
                 {
+                    path = matrix220.IMAGE13_Path;
                     direct = new DirectoryInfo(path);
                     files = direct.GetFiles();
 
@@ -265,7 +275,7 @@ namespace Matrix220
 
                 if (files.Length == 0)
                 {
-                    empty = true;           //如果文件夹为空
+                    empty = files1 == null || files1.Length == 0;           //如果文件夹为空
                 }
 
                 // This compares the new listing with the previous one by position. A different
@@ -368,12 +378,14 @@ namespace Matrix220
                 fileSize = (int)pic_file.Length;
                 Byte[] byte_arry = new Byte[fileSize];
                 pic_file.Read(byte_arry, 0, fileSize);
-                Image imgOriginal = Image.FromStream(pic_file);
                 pic_file.Close();
-                // Copying into a new Bitmap keeps the preview independent of the stream closed
-                // just before.
+                Image imgOriginal = Image.FromStream(new MemoryStream(byte_arry));
+                // Copying into a new Bitmap keeps the preview independent of the decoded image
+                // released just after.
                 pic = new Bitmap(imgOriginal);
+                imgOriginal.Dispose();
 
+                pictureBox_Matrix.BackgroundImage?.Dispose();
                 pictureBox_Matrix.BackgroundImage = pic;
                 // A result of "000.bmp", in any case, marks a failed read and turns the frame red;
                 // anything else turns it lime.

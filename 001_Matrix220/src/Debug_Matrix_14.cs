@@ -82,7 +82,7 @@ namespace Matrix220
                 TB_IMGPath.Text = matrix220.IMAGE14_Path;
             }));
 
-            Thread TD_Matrix_Image = new Thread(Matrix_Image);
+            Thread TD_Matrix_Image = new Thread(Matrix_Image) { IsBackground = true };
             TD_Matrix_Image.Start();
         }
 
@@ -105,9 +105,15 @@ namespace Matrix220
         }
 
         //=============================
+        private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+        {
+            ShowSelect = Visible;
+        }
+
+        //=============================
         private void Btn_Select1_Click(object sender, EventArgs e)
         {
-            string vResult = null;
+            string vResult = matrix220.IMAGE14_Path;
             FolderBrowserDialog folder = new FolderBrowserDialog();
 
             if(folder.ShowDialog() == DialogResult.OK)
@@ -188,7 +194,7 @@ namespace Matrix220
                     }
 
                     // The last line is written without a trailing newline.
-                    if (ini_reader[ii + 1] == null)
+                    if (ii + 1 == ini_reader.Length || ini_reader[ii + 1] == null)
                     {
                         ini_File_writer.Write(ini_reader[ii]);
                     }
@@ -213,8 +219,8 @@ namespace Matrix220
             bool FirstLoad = false;
             bool temp_file = false;
 
-            // The folder is read once when the loop starts, so picking a new folder later does not
-            // change what this loop watches.
+            // The folder is read on each pass, so picking a new folder later changes what this
+            // loop watches at once. The loop ends when the window is closed.
             string IMAGE_Path = matrix220.IMAGE14_Path;
 
             DirectoryInfo TheFolder = null;
@@ -222,12 +228,13 @@ namespace Matrix220
 
             FileInfo[] files_cp = null;
 
-            while (true)
+            while (!IsDisposed)
             {
                 //监控IMG路径
 
                 try
                 {
+                    IMAGE_Path = matrix220.IMAGE14_Path;
                     TheFolder = new DirectoryInfo(IMAGE_Path);
                     files = TheFolder.GetFiles();
                     SleepTime = 200;
@@ -245,10 +252,11 @@ namespace Matrix220
 
                 Thread.Sleep(SleepTime);
 
-                // An empty folder counts as unchanged, so the list is not rebuilt for it.
+                // An empty folder counts as unchanged, so the list is not rebuilt for it, unless
+                // the previous pass listed files.
                 if (files.Length == 0)
                 {
-                    temp_file = true; //证明:追踪的文件夹内是空的
+                    temp_file = files_cp == null || files_cp.Length == 0; //证明:追踪的文件夹内是空的
                 }
 
                 // Compares names position by position with the previous pass. A different file
@@ -370,11 +378,13 @@ namespace Matrix220
                 filebytelength = (int)fs.Length;
                 Byte[] image = new Byte[filebytelength];
                 fs.Read(image, 0, filebytelength);
-                System.Drawing.Image result = System.Drawing.Image.FromStream(fs); //读取图片到Image
                 fs.Close();
-                // Copying into a new Bitmap gives an image that does not depend on the file stream
-                // once it is closed.
+                System.Drawing.Image result = System.Drawing.Image.FromStream(new MemoryStream(image)); //读取图片到Image
+                // Copying into a new Bitmap gives an image that does not depend on the decoded
+                // image once it is released.
                 bitmap = new Bitmap(result);
+                result.Dispose();
+                pictureBox_Matrix.BackgroundImage?.Dispose();
                 pictureBox_Matrix.BackgroundImage = bitmap;
 
 

@@ -79,7 +79,7 @@ namespace Matrix220
             this.Invoke(new Action(() => { TB_IMGPath.Text = matrix220.IMAGE15_Path; }));
 
             //创建线程，查找文件夹中图片
-            Thread thread_search = new Thread(new ThreadStart(Matrix_Image));
+            Thread thread_search = new Thread(new ThreadStart(Matrix_Image)) { IsBackground = true };
             thread_search.Start();
 
         }
@@ -92,18 +92,23 @@ namespace Matrix220
         private void Btn_Close_Click(object sender, EventArgs e)
         {
             // The form is only hidden; the scanning thread keeps running, and ShowSelect stops
-            // list updates.
+            // list updates until the form is shown again.
             ShowSelect = false;
             this.Hide();
         }
 
+        private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+        {
+            ShowSelect = Visible;
+        }
+
         private void Btn_Select1_Click(object sender, EventArgs e)
         {
-            string sPath = null;
+            string sPath = matrix220.IMAGE15_Path;
             FolderBrowserDialog folder = new FolderBrowserDialog();
             if (folder.ShowDialog() == DialogResult.OK)
             {
-                // If the dialog is cancelled, sPath stays null and the path is cleared.
+                // If the dialog is cancelled, sPath keeps the current path.
                 sPath = folder.SelectedPath;
             }
             TB_IMGPath.Text = sPath;
@@ -164,7 +169,7 @@ namespace Matrix220
 
                     // The last line is written without a newline, so each save does not add a
                     // trailing blank line.
-                    if (lines[i + 1] == null)
+                    if (i + 1 == lines.Length || lines[i + 1] == null)
                         sw.Write(lines[i]);
                     else
                         sw.WriteLine(lines[i]);
@@ -184,18 +189,19 @@ namespace Matrix220
             int time_ms = 200;
             bool flag_image_setup = false;
             bool flag_image = false;
-            // The path is read once when the thread starts. Changing IMAGE15_Path later does not
-            // redirect this loop.
+            // The path is read on each scan, so changing IMAGE15_Path later redirects this loop at
+            // once. The loop ends when the window is closed.
             string image_path = matrix220.IMAGE15_Path;
 
             DirectoryInfo dir = null;
             FileInfo[] files = null;
             FileInfo[] last_file = null;
-            while (true)
+            while (!IsDisposed)
             {
                 //每 同步/扫描 一次
                 try
                 {
+                    image_path = matrix220.IMAGE15_Path;
                     //程序运行时创建一个文件夹对象
                     dir = new DirectoryInfo(image_path);
                     //把文件夹的所有文件装到一个数组中
@@ -215,10 +221,10 @@ namespace Matrix220
                 #region 检查文件夹中文件状态是否发生变化
                 Thread.Sleep(time_ms);
 
-                // An empty folder counts as unchanged, so the list keeps whatever it last showed.
+                // An empty folder counts as unchanged, unless the last scan found files.
                 if (files.Length == 0)
                 {
-                    flag_image = true;
+                    flag_image = last_file == null || last_file.Length == 0;
                 }
                 // Files are compared by position and name only. A file replaced under the same
                 // name at the same index is not seen as a change. On the first pass
@@ -321,12 +327,14 @@ namespace Matrix220
                 byte[] fileBytes = new byte[streamLength];
                 //读取文件流存入字节数组
                 fileStream.Read(fileBytes, 0, streamLength);
-                Image temp = Image.FromStream(fileStream);
                 fileStream.Close();
+                Image temp = Image.FromStream(new MemoryStream(fileBytes));
                 // The preview shows a Bitmap built from the decoded image rather than the
                 // stream-backed image itself.
                 img = new Bitmap(temp);
+                temp.Dispose();
 
+                pictureBox_Matrix.BackgroundImage?.Dispose();
                 pictureBox_Matrix.BackgroundImage = img;
                 //如果文件名最后是000.bmp那么matrix信息是失败
                 if (state.ToLower() == "000.bmp")

@@ -74,7 +74,7 @@ namespace Matrix220
         {
             ShowSelect = true; //显示选择
             this.Invoke(new Action(() => { TB_IMGPath.Text = matrix220.IMAGE16_Path; })); //显示图片路径
-            Thread th_matrix1_show = new Thread(Matrix_Image); //定义实时显示线程
+            Thread th_matrix1_show = new Thread(Matrix_Image) { IsBackground = true }; //定义实时显示线程
             th_matrix1_show.Start();
         }
         private void Btn_Mini_Click(object sender, EventArgs e)
@@ -88,12 +88,17 @@ namespace Matrix220
             this.Hide(); //隐藏窗体
         }
 
+        private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+        {
+            ShowSelect = Visible; //显示时恢复选择
+        }
+
         /// <summary>
-        /// If the dialog is cancelled, the path becomes null and that null is stored in matrix220.
+        /// If the dialog is cancelled, the path stays the one stored in matrix220.
         /// </summary>
         private void Btn_Select1_Click(object sender, EventArgs e)
         {
-            string endPath = null;
+            string endPath = matrix220.IMAGE16_Path;
             FolderBrowserDialog dialog = new FolderBrowserDialog();
             if (dialog.ShowDialog() == DialogResult.OK) //弹出选择目录框，确认
             {
@@ -156,9 +161,9 @@ namespace Matrix220
                     if (str[i] == null)
                         break;  //如果数据为空，跳出
                     // The last line is written without a newline so the file does not grow an
-                    // empty line on each save. When all 64 slots are filled, str[64] is out of
-                    // range, and the exception lands in the catch after 64 lines.
-                    if (str[i + 1] == null)
+                    // empty line on each save. When all 64 slots are filled, the 64th is the
+                    // last line.
+                    if (i + 1 == str.Length || str[i + 1] == null)
                         srWriteCounter.Write(str[i]);//最后一行不添加\n
                     else
                         srWriteCounter.WriteLine(str[i]);
@@ -173,10 +178,10 @@ namespace Matrix220
         }
 
         /// <summary>
-        /// Polls the folder on a background thread and rebuilds the list only when the file names
-        /// differ from the previous poll. The path is read once, so a folder picked later is not
-        /// watched until this thread is restarted. If listing fails (missing folder, no access), it
-        /// waits 30 s before retrying instead of 200 ms.
+        /// Polls the folder on a background thread until the window is closed and rebuilds the list
+        /// only when the file names differ from the previous poll. The path is read on each poll,
+        /// so a folder picked later is watched at once. If listing fails (missing folder, no
+        /// access), it waits 30 s before retrying instead of 200 ms.
         /// </summary>
         private void Matrix_Image()
         {
@@ -188,10 +193,11 @@ namespace Matrix220
             DirectoryInfo folder = null;
             FileInfo[] files = null;//获取文件
             FileInfo[] lastFiles = null;
-            while (true)
+            while (!IsDisposed)
             {
                 try
                 {
+                    path_1 = matrix220.IMAGE16_Path;
                     folder = new DirectoryInfo(path_1); //指向源路径
                     files = folder.GetFiles(); //获取源路径下的所有文件
                     readTime = CONST_TIM;
@@ -206,7 +212,7 @@ namespace Matrix220
                 Thread.Sleep(readTime);//通过循环每200ms读取和显示文件夹下的内容
                 if (files.Length == 0) //如果文件夹为空
                 {
-                    en_mix = true;
+                    en_mix = lastFiles == null || lastFiles.Length == 0;
                 }
                 // Names are compared position by position with the previous listing, so a rename
                 // or a different count counts as a change. On the first pass en is false, so
@@ -234,9 +240,8 @@ namespace Matrix220
 
                 if (en_mix == false)
                 {
-                    // While the window is hidden, changes are skipped. The snapshot still
-                    // advances, so a change made while hidden is not shown after Show unless
-                    // another change follows.
+                    // While the window is hidden, changes are skipped. The snapshot does not
+                    // advance either, so a change made while hidden is shown after Show.
                     if (!ShowSelect)
                     {
                         Thread.Sleep(readTime);
@@ -272,6 +277,8 @@ namespace Matrix220
         /// </summary>
         private void listBox_Matrix_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (listBox_Matrix.SelectedItem == null)
+                return;
             string s = listBox_Matrix.SelectedItem.ToString(); //取出内容
             string isImagePath = matrix220.IMAGE16_Path + "\\" + s; //路径
             Bitmap image = null;
@@ -294,9 +301,11 @@ namespace Matrix220
                 filelength = (int)fs.Length; //获得文件长度 
                 Byte[] image1 = new Byte[filelength]; //建立一个字节数组 
                 fs.Read(image1, 0, filelength); //按字节流读取 
-                System.Drawing.Image result = System.Drawing.Image.FromStream(new MemoryStream(image1));
                 fs.Close();
+                System.Drawing.Image result = System.Drawing.Image.FromStream(new MemoryStream(image1));
                 image = new Bitmap(result);
+                result.Dispose();
+                pictureBox_Matrix.BackgroundImage?.Dispose();
                 pictureBox_Matrix.BackgroundImage = image;
                 if (bit.ToLower() == "000.bmp")
                     groupBox_Matrix.BackColor = Color.Red;

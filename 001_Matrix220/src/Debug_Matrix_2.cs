@@ -81,7 +81,7 @@ namespace Matrix220
             {
                 TB_IMGPath.Text = matrix220.IMAGE2_Path;
             }));
-            Thread IMGThread = new Thread(Matrix_Image);
+            Thread IMGThread = new Thread(Matrix_Image) { IsBackground = true };
             IMGThread.Start();
         }
 
@@ -96,9 +96,14 @@ namespace Matrix220
         private void Btn_Close_Click(object sender, EventArgs e)
         {
             // Hiding instead of closing keeps the poll thread alive. It stops refreshing the list
-            // until Main_Thread runs again.
+            // until the window is shown again.
             ShowSelect = false;
             this.Hide();
+        }
+
+        private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+        {
+            ShowSelect = Visible;
         }
 
         private void Btn_Select1_Click(object sender, EventArgs e)
@@ -167,7 +172,7 @@ namespace Matrix220
                     }
                     // The last line is written without a newline so the file does not grow an
                     // empty line on each save.
-                    if (iniStr[i + 1] == null)
+                    if (i + 1 == iniStr.Length || iniStr[i + 1] == null)
                     {
                         sw.Write(iniStr[i]);
                     }
@@ -186,9 +191,9 @@ namespace Matrix220
         }
 
         /// <summary>
-        /// Background poll loop that never exits. It reads the folder once per pass and rebuilds
-        /// the list only when the file names differ from the previous pass. The path is read once
-        /// at start, so a folder picked later is not watched until this thread is restarted.
+        /// Background poll loop that runs until the window is closed. It reads the folder once per
+        /// pass and rebuilds the list only when the file names differ from the previous pass. The
+        /// path is read on each pass, so a folder picked later is watched at once.
         /// </summary>
         void Matrix_Image()
         {
@@ -201,10 +206,11 @@ namespace Matrix220
             FileInfo[] dirInfo = null;
             FileInfo[] dirlast = null;
 
-            while (true)
+            while (!IsDisposed)
             {
                 try
                 {
+                    path = matrix220.IMAGE2_Path;
                     theFolder = new DirectoryInfo(path);
                     dirInfo = theFolder.GetFiles();
                     ShowTime = 200;
@@ -221,11 +227,11 @@ namespace Matrix220
                 Thread.Sleep(ShowTime);
                 if (dirInfo.Length == 0)
                 {
-                    Pass_Finally = true;
+                    Pass_Finally = dirlast == null || dirlast.Length == 0;
                 }
                 // The comparison runs only after the first pass (Pass set), so the first listing
-                // always rebuilds the list. An empty folder sets Pass_Finally and skips the
-                // rebuild, so the old entries stay shown.
+                // always rebuilds the list. An empty folder skips the rebuild unless the last
+                // pass listed files.
                 for (int i = 0; i < dirInfo.Length; i++)
                 {
                     if (Pass)
@@ -249,9 +255,9 @@ namespace Matrix220
                         }
                     }
                 }
-                // While the window is hidden (ShowSelect false) the list is not rebuilt, but
-                // dirlast still advances below, so changes made while hidden only show after a
-                // later change.
+                // While the window is hidden (ShowSelect false) the list is not rebuilt, and
+                // dirlast does not advance either, so changes made while hidden show once it is
+                // shown again.
                 if (!Pass_Finally)
                 {
                     if (!ShowSelect)
@@ -306,6 +312,10 @@ namespace Matrix220
         /// </summary>
         private void listBox_Matrix_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (listBox_Matrix.SelectedItem == null)
+            {
+                return;
+            }
             string IMGname = listBox_Matrix.SelectedItem.ToString();
             string IMGpath = matrix220.IMAGE2_Path + "\\" + IMGname;
             Bitmap img = null;
@@ -326,11 +336,13 @@ namespace Matrix220
                 filebyte = (int)fs.Length;
                 byte[] image = new byte[filebyte];
                 fs.Read(image, 0, filebyte);
-                // FromStream is given the stream after Read has moved it to the end. The Bitmap
-                // copy is made from the decoded image before the stream closes.
-                Image result = System.Drawing.Image.FromStream(fs);
                 fs.Close();
+                // FromStream is given the bytes that Read took from the file, and the Bitmap copy
+                // is made before the decoded image is released.
+                Image result = System.Drawing.Image.FromStream(new MemoryStream(image));
                 img = new Bitmap(result);
+                result.Dispose();
+                pictureBox_Matrix.BackgroundImage?.Dispose();
                 pictureBox_Matrix.BackgroundImage = img;
                 if (flag_str.ToLower() == "000.bmp")
                 {

@@ -62,9 +62,14 @@ namespace Matrix220
         private void Btn_Close_Click(object sender, EventArgs e)
         {
             // Clearing ShowSelect makes the watcher thread skip list refreshes while the window is
-            // hidden. The thread keeps running.
+            // hidden. The thread keeps running, and showing the window sets it again.
             this.ShowSelect = false;
             base.Hide();
+        }
+
+        private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+        {
+            this.ShowSelect = base.Visible;
         }
 
         private void Btn_IMGPath1_Click(object sender, EventArgs e)
@@ -118,7 +123,7 @@ namespace Matrix220
                     }
                     // The last line is written without a newline, so the file does not gain a
                     // trailing blank line each time it is saved.
-                    if (strArray[i + 1] == null)
+                    if (i + 1 == strArray.Length || strArray[i + 1] == null)
                     {
                         writer.Write(strArray[i]);
                     }
@@ -146,14 +151,14 @@ namespace Matrix220
 
         private void Btn_Select1_Click(object sender, EventArgs e)
         {
-            string selectedPath = null;
+            string selectedPath = this.matrix220.IMAGE5_Path;
             FolderBrowserDialog dialog = new FolderBrowserDialog();
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 selectedPath = dialog.SelectedPath;
             }
-            // If the dialog is cancelled, selectedPath stays null. The TextBox then shows empty
-            // text, and IMAGE5_Path is set to an empty string.
+            // If the dialog is cancelled, selectedPath keeps the current IMAGE5_Path, so the
+            // TextBox and IMAGE5_Path stay as they were.
             this.TB_IMGPath.Text = selectedPath;
             this.matrix220.IMAGE5_Path = this.TB_IMGPath.Text;
         }
@@ -304,6 +309,7 @@ namespace Matrix220
             base.FormClosing += new FormClosingEventHandler(this.Debug_Matrix_1_FormClosing);
             base.FormClosed += new FormClosedEventHandler(this.Debug_Matrix_1_FormClosed);
             base.Load += new EventHandler(this.Debug_Matrix_1_Load);
+            base.VisibleChanged += new EventHandler(this.Debug_Matrix_1_VisibleChanged);
             base.MouseDown += new MouseEventHandler(this.Debug_Matrix_1_MouseDown);
             ((ISupportInitialize) this.pictureBox_Matrix).EndInit();
             this.groupBox_Matrix.ResumeLayout(false);
@@ -347,9 +353,11 @@ namespace Matrix220
                 length = (int) stream.Length;
                 byte[] buffer = new byte[length];
                 stream.Read(buffer, 0, length);
-                Image image = Image.FromStream(stream);
                 stream.Close();
+                Image image = Image.FromStream(new MemoryStream(buffer));
                 bitmap = new Bitmap(image);
+                image.Dispose();
+                this.pictureBox_Matrix.BackgroundImage?.Dispose();
                 this.pictureBox_Matrix.BackgroundImage = bitmap;
                 if (str3.ToLower() == "000.bmp")
                 {
@@ -375,7 +383,7 @@ namespace Matrix220
             base.Invoke(new Action(delegate {
                 this.TB_IMGPath.Text = this.matrix220.IMAGE5_Path;
             }));
-            new Thread(new ThreadStart(this.Matrix_Image)).Start();
+            new Thread(new ThreadStart(this.Matrix_Image)) { IsBackground = true }.Start();
         }
 
         private void Matrix_Image()
@@ -383,16 +391,17 @@ namespace Matrix220
             int millisecondsTimeout = 200;
             bool flag = false;
             bool flag2 = false;
-            // The folder is read only once, when the thread starts. Picking a new folder later
-            // does not change what this loop watches.
+            // The folder is read again on each pass, so a folder picked later is watched at once.
+            // The loop ends when the window is closed.
             string sourceDir = this.matrix220.IMAGE5_Path;
             DirectoryInfo info = null;
             FileInfo[] fileInfoArray = null;
             FileInfo[] fileInfoArray2 = null;
-            while (true)
+            while (!base.IsDisposed)
             {
                 try
                 {
+                    sourceDir = this.matrix220.IMAGE5_Path;
                     info = new DirectoryInfo(sourceDir);
                     fileInfoArray = info.GetFiles();
                     millisecondsTimeout = 200;
@@ -407,11 +416,11 @@ namespace Matrix220
                     continue;
                 }
                 Thread.Sleep(millisecondsTimeout);
-                // An empty folder counts as unchanged, so the list keeps its old entries until
-                // files appear again.
+                // An empty folder counts as unchanged unless the previous pass listed files, so
+                // the list is cleared once when the last file goes.
                 if (fileInfoArray.Length == 0)
                 {
-                    flag2 = true;
+                    flag2 = fileInfoArray2 == null || fileInfoArray2.Length == 0;
                 }
                 // This compares the listing with the previous pass, name by name and in order.
                 // flag2 ends true only if both listings have the same length and the same names.

@@ -73,7 +73,7 @@ namespace Matrix220
                 TB_IMGPath.Text = matrix220.IMAGE6_Path;
             }));
 
-            Thread matrix_Image_Thread = new Thread(Matrix_Image);
+            Thread matrix_Image_Thread = new Thread(Matrix_Image) { IsBackground = true };
             matrix_Image_Thread.Start();
         }
 
@@ -90,16 +90,20 @@ namespace Matrix220
             ShowSelect = false;
             this.Hide();
         }
+        private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+        {
+            ShowSelect = Visible;
+        }
 
         private void Btn_Select1_Click(object sender, EventArgs e)
         {
-            string path = null;
+            string path = matrix220.IMAGE6_Path;
             FolderBrowserDialog dialog = new FolderBrowserDialog();
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 path = dialog.SelectedPath;
             }
-            // Cancelling the dialog still sets the text box and IMAGE6_Path to null.
+            // Cancelling the dialog leaves the text box and IMAGE6_Path on the current path.
             TB_IMGPath.Text = path;
             matrix220.IMAGE6_Path = TB_IMGPath.Text;
         }
@@ -155,9 +159,8 @@ namespace Matrix220
                     else
                     {
                         // The last line is written without a trailing newline. When the file has
-                        // exactly 64 lines, str[i + 1] is read past the end of the array on the
-                        // last line, and that exception is caught below.
-                        if (str[i + 1] == null)
+                        // 64 lines or more, the last kept line is the last one of the array.
+                        if (i + 1 == str.Length || str[i + 1] == null)
                         {
                             sw.Write(str[i]);
                         }
@@ -180,9 +183,9 @@ namespace Matrix220
 
 
         /// <summary>
-        /// Polls the image folder forever on its own thread. The folder path is read once at start,
-        /// so a path chosen later is not picked up by this loop. On a listing error it waits 30000
-        /// ms before retrying; otherwise it waits 200 ms twice per pass.
+        /// Polls the image folder on its own thread until the window is closed. The folder path is
+        /// read on each pass, so a path chosen later is picked up at once. On a listing error it
+        /// waits 30000 ms before retrying; otherwise it waits 200 ms twice per pass.
         /// </summary>
         private void Matrix_Image()
         {
@@ -193,10 +196,11 @@ namespace Matrix220
             DirectoryInfo dir = null;
             FileInfo[] files = null, files_temp = null;
 
-            while (true)
+            while (!IsDisposed)
             {
                 try
                 {
+                    IMAGE6_path = matrix220.IMAGE6_Path;
                     dir = new DirectoryInfo(IMAGE6_path);
                     files = dir.GetFiles();
                     sleeptime = 200;
@@ -208,10 +212,10 @@ namespace Matrix220
                     goto Exit_Sleep;
                 }
                 Thread.Sleep(sleeptime);
-                // An empty folder counts as unchanged, so the old list stays on screen when all
-                // files are removed.
+                // An empty folder counts as unchanged unless the last pass listed files, so the
+                // list is cleared when all files are removed.
                 if (files.Length == 0)
-                    Flag2 = true;
+                    Flag2 = files_temp == null || files_temp.Length == 0;
 
                 // The list is rebuilt only when Flag2 is false, i.e. the count or any name at the
                 // same index differs from the previous pass. Flag1 stays false on the first pass,
@@ -311,14 +315,16 @@ namespace Matrix220
                 int src_Len = 0;
                 src_Len = (int)src.Length;
                 byte[] src_b = new byte[src_Len];
-                // This reads the whole file, which moves the stream to its end before
-                // Image.FromStream uses the same stream.
+                // This reads the whole file, and Image.FromStream decodes those bytes after the
+                // file is closed.
                 src.Read(src_b, 0, src_Len);
-                Image img = Image.FromStream(src);
                 src.Close();
-                // Copying into a new Bitmap lets the stream be closed while the picture is still
-                // shown.
+                Image img = Image.FromStream(new MemoryStream(src_b));
+                // Copying into a new Bitmap lets the decoded image be released while the picture
+                // is still shown.
                 bmp_src = new Bitmap(img);
+                img.Dispose();
+                pictureBox_Matrix.BackgroundImage?.Dispose();
                 pictureBox_Matrix.BackgroundImage = bmp_src;
                 if (res_RGV.ToLower() == "000.bmp")
                 {

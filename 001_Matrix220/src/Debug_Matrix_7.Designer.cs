@@ -197,6 +197,7 @@ namespace Matrix220
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Debug_Matrix_1_FormClosing);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Debug_Matrix_1_FormClosed);
             this.Load += new System.EventHandler(this.Debug_Matrix_1_Load);
+            this.VisibleChanged += new System.EventHandler(this.Debug_Matrix_1_VisibleChanged);
             this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.Debug_Matrix_1_MouseDown);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox_Matrix)).EndInit();
             this.groupBox_Matrix.ResumeLayout(false);

@@ -74,7 +74,7 @@ namespace Matrix220
         private void Main_Thread()
         {
             // The picture loop only updates the list while this is true; Btn_Close sets it false
-            // and hides the form, but the threads keep running.
+            // and hides the form, but the threads keep running until the form is shown again.
             ShowSelect = true;
             // The worker thread must marshal control access to the UI thread.
             this.Invoke(new Action(() =>
@@ -82,7 +82,7 @@ namespace Matrix220
                 TB_IMGPath.Text = matrix220.IMAGE7_Path;               //读取主窗口中的图片保存路径
             }));
 
-            Thread Matrix_Image_TD = new Thread(Matrix_Image);                      //再开启一个线程，用来显示图片控件中的图片
+            Thread Matrix_Image_TD = new Thread(Matrix_Image) { IsBackground = true };                      //再开启一个线程，用来显示图片控件中的图片
             Matrix_Image_TD.Start();
         }
         private void Btn_Mini_Click(object sender, EventArgs e)
@@ -99,16 +99,21 @@ namespace Matrix220
             this.Hide();
         }
 
+        private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+        {
+            ShowSelect = Visible;
+        }
+
         private void Btn_Select1_Click(object sender, EventArgs e)
         {
-            string input_text = null;
+            string input_text = matrix220.IMAGE7_Path;
             FolderBrowserDialog FolderBrowserDialog_input = new FolderBrowserDialog();
             if (FolderBrowserDialog_input.ShowDialog() == DialogResult.OK)
             {
                 input_text = FolderBrowserDialog_input.SelectedPath;
             }
-            // If the dialog is cancelled, input_text stays null, the text box becomes empty, and
-            // that empty path is passed on to the main window.
+            // If the dialog is cancelled, input_text keeps the current path, so the text box and
+            // the main window keep it too.
             TB_IMGPath.Text = input_text;                                                                               //显示获取到的路径
 
             matrix220.IMAGE7_Path = TB_IMGPath.Text;                                                          //将IMAGE1-Path的变量内容传到主窗口对应变量
@@ -169,7 +174,7 @@ namespace Matrix220
                     }
                     // The last line is written without a trailing newline, so the file keeps its
                     // line count.
-                    if (text_IMGPath[i + 1] == null)
+                    if (i + 1 == text_IMGPath.Length || text_IMGPath[i + 1] == null)
                     {
                         swIMG.Write(text_IMGPath[i]);                                                               //写入最后一行，无换行
                     }
@@ -188,9 +193,9 @@ namespace Matrix220
         }
 
         /// <summary>
-        /// Polls the image folder every 200 ms and rebuilds the list when the file count or any
-        /// name differs from the previous pass. The folder path is read once when the thread
-        /// starts, so a later change of IMAGE7_Path is not watched by this loop.
+        /// Polls the image folder every 200 ms until the form is closed and rebuilds the list when
+        /// the file count or any name differs from the previous pass. The folder path is read on
+        /// each pass, so a later change of IMAGE7_Path is watched at once.
         /// </summary>
         private void Matrix_Image()
         {
@@ -201,10 +206,11 @@ namespace Matrix220
             DirectoryInfo TheFolder = null;
             FileInfo[] thefileInfo = null;
             FileInfo[] thefileInfo_last = null;
-            while (true)
+            while (!IsDisposed)
             {
                 try
                 {
+                    AllImage_Path = matrix220.IMAGE7_Path;
                     TheFolder = new DirectoryInfo(AllImage_Path);              //图片保存路径
                     thefileInfo = TheFolder.GetFiles();
                     threadDelay = 200;
@@ -220,10 +226,10 @@ namespace Matrix220
                 }
                 Thread.Sleep(threadDelay);
 
-                // An empty folder counts as unchanged, so the list is left as it is.
+                // An empty folder counts as unchanged, unless the last pass listed files.
                 if (thefileInfo.Length == 0)
                 {
-                    DetermineSame = true;
+                    DetermineSame = thefileInfo_last == null || thefileInfo_last.Length == 0;
                 }
                 for (int i = 0; i < thefileInfo.Length; i++)                    //如果在文件夹中读取到图片，刷新一次图片路径显示
                 {
@@ -335,11 +341,13 @@ namespace Matrix220
                 lengthlogo = (int)logo.Length;
                 byte[] logm = new byte[lengthlogo];
                 logo.Read(logm, 0, lengthlogo);
-                Image img = Image.FromStream(new MemoryStream(logm));
                 logo.Close();
+                Image img = Image.FromStream(new MemoryStream(logm));
 
                 // The image is copied into a new Bitmap before it is shown in the picture box.
                 Image_bitmap = new Bitmap(img);
+                img.Dispose();
+                pictureBox_Matrix.BackgroundImage?.Dispose();
                 pictureBox_Matrix.BackgroundImage = Image_bitmap;
 
                 if (image_number.ToLower() == "000.bmp")

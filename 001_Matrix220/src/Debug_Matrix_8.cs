@@ -72,7 +72,7 @@ namespace Matrix220
                 {
                     TB_IMGPath.Text = matrix220.IMAGE8_Path;
                 }));
-            Thread t = new Thread(new ThreadStart(Matrix_Image));
+            Thread t = new Thread(new ThreadStart(Matrix_Image)) { IsBackground = true };
             t.Start();
         }
 
@@ -89,12 +89,16 @@ namespace Matrix220
             ShowSelect = false;
             this.Hide();
         }
+        private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+        {
+            ShowSelect = Visible;
+        }
 
         private void Btn_Select1_Click(object sender, EventArgs e)
         {
-            string sPath = null;
+            string sPath = matrix220.IMAGE8_Path;
             FolderBrowserDialog fb = new FolderBrowserDialog();
-            // A cancelled dialog leaves sPath null, which clears the text box and the shared path.
+            // A cancelled dialog leaves sPath on the shared path, so nothing changes.
             if (fb.ShowDialog() == DialogResult.OK)
                 sPath = fb.SelectedPath;
             TB_IMGPath.Text = sPath;
@@ -160,9 +164,8 @@ namespace Matrix220
                         break;
                     }
                     // The last line is written without a newline to keep the file's original
-                    // ending. A file of exactly 64 lines makes i2 + 1 reach 64 and throw, which
-                    // the catch reports.
-                    if (inittext[i2 + 1] == null)
+                    // ending. With 64 lines or more, the last kept line is the array's last.
+                    if (i2 + 1 == inittext.Length || inittext[i2 + 1] == null)
                     {
                         objWriter.Write(inittext[i2]);
                     }
@@ -185,9 +188,9 @@ namespace Matrix220
 
 
         /// <summary>
-        /// Background polling loop: runs forever on its own thread, rescans the folder and
-        /// refreshes the list only when the file set changed. Example: 3 files then 4 files, and
-        /// the count differs, so the list is rebuilt.
+        /// Background polling loop: runs on its own thread until the window is closed, rescans
+        /// the folder and refreshes the list only when the file set changed. Example: 3 files then
+        /// 4 files, and the count differs, so the list is rebuilt.
         /// </summary>
         private void Matrix_Image()
         {
@@ -195,16 +198,17 @@ namespace Matrix220
             bool FirstFiles = false;                         //第一次找到文件
             bool NewFiles = false;                           //新文件
 
-            // The path is read once, so a folder picked later is not watched by this loop.
+            // The path is read again on each pass, so a folder picked later is watched at once.
             string PathTemp = matrix220.IMAGE8_Path;         //读取图片保存路径          
             DirectoryInfo theFolder = null;                  //实例化一个 DirectoryInfo
             FileInfo[] files = null;
             FileInfo[] filesTemp = null;
-            while (true)
+            while (!IsDisposed)
             {
                 #region 确定文件名
                 try
                 {
+                    PathTemp = matrix220.IMAGE8_Path;
                     theFolder = new DirectoryInfo(PathTemp);
                     files = theFolder.GetFiles();
                     //遍历文件夹
@@ -222,11 +226,11 @@ namespace Matrix220
                 // A second sleep at the end of the loop means each normal pass waits twice the
                 // interval, 400 ms in total.
                 Thread.Sleep(i10ms);
-                // An empty folder marks "no change", so the list is not cleared when the last file
-                // disappears.
+                // An empty folder marks "no change" unless the last scan found files, so the list
+                // is cleared when the last file disappears.
                 if (files.Length == 0)
                 {
-                    NewFiles = true;
+                    NewFiles = filesTemp == null || filesTemp.Length == 0;
                 }
                 for (int i1 = 0; i1 < files.Length; i1++)
                 {
@@ -254,7 +258,8 @@ namespace Matrix220
                 }
                 if (!NewFiles)
                 {
-                    // A hidden window skips list updates but still stores the snapshot below.
+                    // A hidden window skips list updates and the snapshot below, so the change is
+                    // shown once the window is shown again.
                     if (ShowSelect == false)
                     {
                         goto loop;
@@ -328,13 +333,15 @@ namespace Matrix220
                 int filelength = 0;
                 filelength = (int)fs.Length; //获得文件长度 
                 Byte[] image = new Byte[filelength]; //建立一个字节数组 
-                // The whole file is read into the array first, so the stream sits at its end when
-                // FromStream is called.
+                // The whole file is read into the array first, and FromStream decodes the array
+                // once the file is closed.
                 fs.Read(image, 0, filelength); //按字节流读取
-                System.Drawing.Image result = System.Drawing.Image.FromStream(fs);
                 fs.Close();
+                System.Drawing.Image result = System.Drawing.Image.FromStream(new MemoryStream(image));
                 // The image is copied into a new Bitmap before display.
                 bmp = new Bitmap(result);
+                result.Dispose();
+                this.pictureBox_Matrix.BackgroundImage?.Dispose();
                 this.pictureBox_Matrix.BackgroundImage = bmp;
                 if (imgOK.ToLower() == "000.bmp")
                 {

@@ -76,7 +76,7 @@ namespace Matrix220
     {
       this.ShowSelect = true;
       this.Invoke((Action) (() => this.TB_IMGPath.Text = this.matrix220.IMAGE9_Path));
-      new Thread(new ThreadStart(this.Matrix_Image)).Start();
+      new Thread(new ThreadStart(this.Matrix_Image)) { IsBackground = true }.Start();
     }
 
     private void Btn_Mini_Click(object sender, EventArgs e)
@@ -87,18 +87,23 @@ namespace Matrix220
     private void Btn_Close_Click(object sender, EventArgs e)
     {
       // The form is hidden, not closed, so the watch thread keeps running. Clearing ShowSelect
-      // stops the list updates.
+      // stops the list updates until the form is shown again.
       this.ShowSelect = false;
       this.Hide();
     }
 
+    private void Debug_Matrix_1_VisibleChanged(object sender, EventArgs e)
+    {
+      this.ShowSelect = this.Visible;
+    }
+
     private void Btn_Select1_Click(object sender, EventArgs e)
     {
-      string str = (string) null;
+      string str = this.matrix220.IMAGE9_Path;
       FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
       if (folderBrowserDialog.ShowDialog() == DialogResult.OK)
         str = folderBrowserDialog.SelectedPath;
-      // If the dialog is cancelled, the path is cleared.
+      // If the dialog is cancelled, the path stays as it was.
       this.TB_IMGPath.Text = str;
       // This changes the path only in memory. The Save button writes it to config.ini.
       this.matrix220.IMAGE9_Path = this.TB_IMGPath.Text;
@@ -147,7 +152,7 @@ namespace Matrix220
         {
           // The last stored line is written without a line break, so the file ends with no
           // trailing newline.
-          if (strArray[index + 1] == null)
+          if (index + 1 == strArray.Length || strArray[index + 1] == null)
             streamWriter.Write(strArray[index]);
           else
             streamWriter.WriteLine(strArray[index]);
@@ -166,16 +171,17 @@ namespace Matrix220
       int millisecondsTimeout = 200;
       bool flag1 = false;
       bool flag2 = false;
-      // The folder path is read once when the loop starts, so a folder chosen later is not watched
-      // by this loop.
+      // The folder path is read on each pass, so a folder chosen later is watched at once. The
+      // loop ends when the form is closed.
       string imagE9Path = this.matrix220.IMAGE9_Path;
       DirectoryInfo directoryInfo = (DirectoryInfo) null;
       FileInfo[] files = (FileInfo[]) null;
       FileInfo[] previousFiles = (FileInfo[]) null;
-      while (true)
+      while (!this.IsDisposed)
       {
         try
         {
+          imagE9Path = this.matrix220.IMAGE9_Path;
           directoryInfo = new DirectoryInfo(imagE9Path);
           files = directoryInfo.GetFiles();
           millisecondsTimeout = 200;
@@ -190,9 +196,9 @@ namespace Matrix220
           continue;
         }
         Thread.Sleep(millisecondsTimeout);
-        // An empty folder counts as unchanged, so the list keeps its previous items.
+        // An empty folder counts as unchanged unless the last pass listed files.
         if (files.Length == 0)
-          flag2 = true;
+          flag2 = previousFiles == null || previousFiles.Length == 0;
         // The list is rebuilt only when the file count or any name at the same position differs
         // from the last pass. On the first pass flag1 is false, so the list is always filled once.
         for (int index = 0; index < files.Length; ++index)
@@ -275,9 +281,11 @@ namespace Matrix220
         int count = (int) fileStream.Length;
         byte[] buffer = new byte[count];
         fileStream.Read(buffer, 0, count);
-        Image image = Image.FromStream((Stream) fileStream);
         fileStream.Close();
+        Image image = Image.FromStream((Stream) new MemoryStream(buffer));
         bitmap = new Bitmap(image);
+        image.Dispose();
+        this.pictureBox_Matrix.BackgroundImage?.Dispose();
         this.pictureBox_Matrix.BackgroundImage = (Image) bitmap;
         // Only "000.bmp", ignoring case, colours the frame red.
         if (str2.ToLower() == "000.bmp")
@@ -444,6 +452,7 @@ namespace Matrix220
       this.FormClosing += new FormClosingEventHandler(this.Debug_Matrix_1_FormClosing);
       this.FormClosed += new FormClosedEventHandler(this.Debug_Matrix_1_FormClosed);
       this.Load += new EventHandler(this.Debug_Matrix_1_Load);
+      this.VisibleChanged += new EventHandler(this.Debug_Matrix_1_VisibleChanged);
       this.MouseDown += new MouseEventHandler(this.Debug_Matrix_1_MouseDown);
       ((ISupportInitialize) this.pictureBox_Matrix).EndInit();
       this.groupBox_Matrix.ResumeLayout(false);

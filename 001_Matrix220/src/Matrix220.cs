@@ -53,7 +53,7 @@ namespace Matrix220
         }
 
         /// <summary>
-        /// The watcher threads of the windows are foreground threads, so the process ends here.
+        /// Closing the main window ends the process, with every window it opened.
         /// </summary>
         private void Matrix220_FormClosed(object sender, FormClosedEventArgs e)
         {
@@ -87,76 +87,76 @@ namespace Matrix220
         }
 
         #region 打开调试窗口
-        // X on a window only hides it, and a window reads its folder when it loads, so each click
-        // opens a new one on the current IMAGEn_Path.
+        // X on a window only hides it, so a click shows the window again while it is open and
+        // opens a new one once it has been closed.
         private void Btn_Matrix1_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_1().Show();
+            (Application.OpenForms["Debug_Matrix_1"] ?? new Debug_Matrix_1()).Show();
         }
 
         private void Btn_Matrix2_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_2().Show();
+            (Application.OpenForms["Debug_Matrix_2"] ?? new Debug_Matrix_2()).Show();
         }
 
         private void Btn_Matrix5_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_5().Show();
+            (Application.OpenForms["Debug_Matrix_5"] ?? new Debug_Matrix_5()).Show();
         }
 
         private void Btn_Matrix6_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_6().Show();
+            (Application.OpenForms["Debug_Matrix_6"] ?? new Debug_Matrix_6()).Show();
         }
 
         private void Btn_Matrix7_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_7().Show();
+            (Application.OpenForms["Debug_Matrix_7"] ?? new Debug_Matrix_7()).Show();
         }
 
         private void Btn_Matrix8_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_8().Show();
+            (Application.OpenForms["Debug_Matrix_8"] ?? new Debug_Matrix_8()).Show();
         }
 
         private void Btn_Matrix9_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_9().Show();
+            (Application.OpenForms["Debug_Matrix_9"] ?? new Debug_Matrix_9()).Show();
         }
 
         private void Btn_Matrix10_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_10().Show();
+            (Application.OpenForms["Debug_Matrix_10"] ?? new Debug_Matrix_10()).Show();
         }
 
         private void Btn_Matrix11_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_11().Show();
+            (Application.OpenForms["Debug_Matrix_11"] ?? new Debug_Matrix_11()).Show();
         }
 
         private void Btn_Matrix12_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_12().Show();
+            (Application.OpenForms["Debug_Matrix_12"] ?? new Debug_Matrix_12()).Show();
         }
 
         private void Btn_Matrix13_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_13().Show();
+            (Application.OpenForms["Debug_Matrix_13"] ?? new Debug_Matrix_13()).Show();
         }
 
         private void Btn_Matrix14_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_14().Show();
+            (Application.OpenForms["Debug_Matrix_14"] ?? new Debug_Matrix_14()).Show();
         }
 
         private void Btn_Matrix15_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_15().Show();
+            (Application.OpenForms["Debug_Matrix_15"] ?? new Debug_Matrix_15()).Show();
         }
 
         private void Btn_Matrix16_Click(object sender, EventArgs e)
         {
-            new Debug_Matrix_16().Show();
+            (Application.OpenForms["Debug_Matrix_16"] ?? new Debug_Matrix_16()).Show();
         }
         #endregion
     }
