@@ -157,14 +157,14 @@ namespace Tests
 
         /// <summary>
         /// A setup package of the stand-in msiexec. Its 512-byte tar blocks make it 3584 bytes, so
-        /// the download ends in a part block.
+        /// the download ends in a part block. Without a program it installs nothing.
         /// </summary>
         void Package(string path, string program)
         {
             string content = Directory.CreateDirectory(path + ".content").FullName;
-            File.WriteAllText(Path.Combine(content, "Matrix220.exe"), program.PadRight(1000, '.'));
+            if (program != null) File.WriteAllText(Path.Combine(content, "Matrix220.exe"), program.PadRight(1000, '.'));
             File.WriteAllText(Path.Combine(content, "ProductCode"), ProductCode);
-            Programs.Run("tar", "-b 1 -cf " + path + " -C " + content + " Matrix220.exe ProductCode", folder);
+            Programs.Run("tar", "-b 1 -cf " + path + " -C " + content + (program != null ? " Matrix220.exe" : "") + " ProductCode", folder);
         }
 
         string Program() => File.ReadAllText(Path.Combine(folder, "Matrix220.exe")).TrimEnd('.');
@@ -195,6 +195,21 @@ namespace Tests
             Assert.Contains("软件安装成功", Log());
             Assert.Contains("sent Matrix220_1.1.msi, every echo matched", string.Join("\n", server));
             Assert.False(File.Exists(Path.Combine(folder, "C:", "setup.msi")));
+        }
+
+        [Fact]
+        public void A_failed_install_is_tried_again_on_the_uninstalled_program()
+        {
+            Package(Path.Combine(packages, "Matrix220_1.1.msi"), null);
+            Serve();
+            Process update = Programs.Start("mono", "UPDATE.exe", folder);
+            MainWindow.Until(() => Log().Contains("软件安装失败"), "the first install fails", 150);
+            // The next try downloads a package that installs.
+            Package(Path.Combine(packages, "Matrix220_1.1.msi"), "new program");
+            Assert.True(update.WaitForExit(150000), "UPDATE ended");
+            Assert.Equal("new program", Program());
+            Assert.Contains("软件安装成功", Log());
+            Assert.DoesNotContain("软件卸载失败", Log());
         }
 
         [Fact]

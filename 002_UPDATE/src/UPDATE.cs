@@ -40,6 +40,7 @@ namespace UPDATE
 
         int FileOvrd;
         int ListBoxItemCount;
+        bool Uninstalled;
 
         //构造函数
         public UPDATE()
@@ -188,7 +189,7 @@ namespace UPDATE
                 try
                 {
                     ClearValueByte(ref RecData);
-                    newsocket.Receive(RecData);                              //返回验证名
+                    ReceiveByte(newsocket, RecData);                         //返回验证名
                     Command = Decryption_String(ConvertRec_Head(RecData), true);
                 }
                 catch (Exception ClientErrorEX)
@@ -218,7 +219,7 @@ namespace UPDATE
                 try
                 {
                     ClearValueByte(ref RecData);
-                    newsocket.Receive(RecData);                              //返回验证码
+                    ReceiveByte(newsocket, RecData);                         //返回验证码
                     Command = Decryption_String(ConvertRec_Head(RecData),true);
                 }
                 catch (Exception ClientErrorEX)
@@ -248,7 +249,7 @@ namespace UPDATE
                 try
                 {
                     ClearValueByte(ref RecData);
-                    newsocket.Receive(RecData);
+                    ReceiveByte(newsocket, RecData);
                     Command = Decryption_String(ConvertRec_Head(RecData),true);              //返回确认信息
                 }
                 catch (Exception ClientErrorEX)
@@ -297,7 +298,7 @@ namespace UPDATE
                 try
                 {
                     ClearValueByte(ref RecData);
-                    newsocket.Receive(RecData);                                                       //接收已存在版本号
+                    ReceiveByte(newsocket, RecData);                                                  //接收已存在版本号
                     Command = Decryption_String(ConvertRec_Head(RecData),true);
                 }
                 catch (Exception ClientErrorEX)
@@ -364,7 +365,7 @@ namespace UPDATE
                 try
                 {
                     ClearValueByte(ref RecData);
-                    newsocket.Receive(RecData);
+                    ReceiveByte(newsocket, RecData);
                     Command = Decryption_String(ConvertRec_Head(RecData),true);
                 }
                 catch (Exception ClientErrorEX)
@@ -416,7 +417,7 @@ namespace UPDATE
                     try
                     {
                         ClearValueByte(ref RecData);
-                        newsocket.Receive(RecData);
+                        ReceiveByte(newsocket, RecData);
                     }
                     catch (Exception ClientErrorEX)
                     {
@@ -460,7 +461,7 @@ namespace UPDATE
                     try
                     {
                         ClearValueByte(ref RecData);
-                        newsocket.Receive(RecData);
+                        ReceiveByte(newsocket, RecData);
                     }
                     catch (Exception ClientErrorEX)
                     {
@@ -510,7 +511,7 @@ namespace UPDATE
                 {
                     //数据接收完成
                     ClearValueByte(ref RecData);
-                    newsocket.Receive(RecData);
+                    ReceiveByte(newsocket, RecData);
                     Command = Decryption_String(ConvertRec_Head(RecData),true);              //验证返回
                     ShowData(Command);
                 }
@@ -557,8 +558,10 @@ namespace UPDATE
                             Thread.Sleep(1000);
 
 
-                            if (UnitallFile(AlarmPath, ProCode) == true)
+                            //重试时旧软件已卸载
+                            if (Uninstalled || UnitallFile(AlarmPath, ProCode) == true)
                             {
+                                Uninstalled = true;
                                 ShowData("软件卸载成功！");
                                 SaveData("软件卸载成功！");
                                 Thread.Sleep(5000);
@@ -842,6 +845,18 @@ namespace UPDATE
         private void ClearValueByte(ref byte[] Value)
         {
             Array.Clear(Value, 0, Value.Length);
+        }
+
+        //接收整块数据
+        private void ReceiveByte(Socket Value_Socket, byte[] Value)
+        {
+            int ReceiveLength = 0;
+            int ReceiveCount = -1;
+            while (ReceiveLength < Value.Length && ReceiveCount != 0)
+            {
+                ReceiveCount = Value_Socket.Receive(Value, ReceiveLength, Value.Length - ReceiveLength, SocketFlags.None);
+                ReceiveLength = ReceiveLength + ReceiveCount;
+            }
         }
 
         //读取命令头

@@ -2,12 +2,14 @@
 // not the real service. It listens on 127.0.0.1:6567 and serves the setup packages in the folder
 // named on its command line, one file per version, named APPLICATION_VERSION.msi. Every message is
 // a 1024-byte frame whose first four bytes add up to the length of the UTF-8 text after them,
-// that text in the protocol's own encoding. What it reads is written to its output.
+// that text in the protocol's own encoding. Each frame goes out in two parts, as a network may
+// deliver it. What it reads is written to its output.
 using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 
 namespace UpdateServer
 {
@@ -93,7 +95,7 @@ namespace UpdateServer
         {
             byte[] block = new byte[1024];
             Array.Copy(data, start, block, 0, size);
-            client.Send(block);
+            Write(client, block);
             byte[] echo = ReceiveFrame(client);
             for (int i = 0; i < block.Length; i++)
             {
@@ -123,7 +125,15 @@ namespace UpdateServer
                 rest -= frame[i];
             }
             Array.Copy(body, 0, frame, 4, body.Length);
-            client.Send(frame);
+            Write(client, frame);
+        }
+
+        /// <summary>Sends a frame in two parts, so that the client reads it in more than one go.</summary>
+        static void Write(Socket client, byte[] frame)
+        {
+            client.Send(frame, 0, frame.Length / 2, SocketFlags.None);
+            Thread.Sleep(20);
+            client.Send(frame, frame.Length / 2, frame.Length - frame.Length / 2, SocketFlags.None);
         }
 
         static string Receive(Socket client)
