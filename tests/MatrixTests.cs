@@ -352,14 +352,15 @@ namespace Tests
                 Form window = main.Open(n);
                 MainWindow.Until(() => main.Ui(() => MainWindow.Get<TextBox>(window, "TB_IMGPath").Text) == main.Folder(n), "window " + n + " shows its folder");
 
-                // Cancelling the dialog keeps the folder.
-                Form dialog = Dialog(window, n);
+                // Cancelling the dialog keeps the folder. A user's next click comes after this
+                // click's handler has returned, so the test waits for that too.
+                Form dialog = Dialog(window, n, out IAsyncResult pressed);
                 main.Ui(() => All(dialog).OfType<Button>().Single(b => b.Text == "Cancel").PerformClick());
-                MainWindow.Until(() => main.Ui(() => !Application.OpenForms.Cast<Form>().Any(f => f.Modal)), "window " + n + "'s folder dialog closes");
+                MainWindow.Until(() => pressed.IsCompleted, "window " + n + "'s folder dialog closes");
                 Assert.Equal(main.Folder(n), main.ImagePath(n));
                 Assert.Equal(main.Folder(n), main.Ui(() => MainWindow.Get<TextBox>(window, "TB_IMGPath").Text));
 
-                dialog = Dialog(window, n);
+                dialog = Dialog(window, n, out pressed);
                 string chosen = main.Ui(() =>
                 {
                     // The user picks the first folder in the dialog's tree and presses OK.
@@ -369,17 +370,18 @@ namespace Tests
                     return (string)tree.SelectedNode.GetType().GetProperty("RealPath", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tree.SelectedNode);
                 });
                 Assert.False(string.IsNullOrEmpty(chosen));
-                MainWindow.Until(() => main.ImagePath(n) == chosen, "window " + n + " takes the chosen folder");
+                MainWindow.Until(() => pressed.IsCompleted, "window " + n + "'s folder dialog closes");
+                Assert.Equal(chosen, main.ImagePath(n));
                 Assert.Equal(chosen, main.Ui(() => MainWindow.Get<TextBox>(window, "TB_IMGPath").Text));
                 Form reopened = main.Open(n);
                 MainWindow.Until(() => main.Ui(() => MainWindow.Get<TextBox>(reopened, "TB_IMGPath").Text) == chosen, "a reopened window " + n + " watches the chosen folder");
             }
         }
 
-        /// <summary>Presses 选择路径 and returns the folder dialog it opens.</summary>
-        Form Dialog(Form window, int n)
+        /// <summary>Presses 选择路径 and returns the folder dialog it opens; pressed completes when the click's handler returns.</summary>
+        Form Dialog(Form window, int n, out IAsyncResult pressed)
         {
-            main.Form.BeginInvoke(new Action(() => MainWindow.Get<Button>(window, "Btn_Select1").PerformClick()));
+            pressed = main.Form.BeginInvoke(new Action(() => MainWindow.Get<Button>(window, "Btn_Select1").PerformClick()));
             Form dialog = null;
             MainWindow.Until(() => (dialog = main.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal))) != null, "window " + n + "'s folder dialog opens");
             return dialog;
