@@ -42,16 +42,16 @@ namespace Matrix220
 
         private void Debug_Matrix_1_Load(object sender, EventArgs e)
         {
-            new Thread(new ThreadStart(this.Main_Thread)).Start();
+            new Thread(this.Main_Thread).Start();
         }
 
         private void Debug_Matrix_1_MouseDown(object sender, MouseEventArgs e)
         {
             ReleaseCapture();
             // A borderless form has no title bar. Releasing the mouse capture and sending
-            // WM_SYSCOMMAND (274) with SC_DRAGMOVE (0xf012) lets Windows drag the window as if the
-            // title bar were held. The picture box's MouseDown uses the same pair.
-            SendMessage(base.Handle, 274, 0xf012, null);
+            // WM_SYSCOMMAND with SC_DRAGMOVE lets Windows drag the window as if the title bar were
+            // held. The picture box's MouseDown uses the same pair.
+            SendMessage(base.Handle, WM_SYSCOMMAND, SC_DRAGMOVE, null);
         }
 
         [DllImport("user32.dll")]
@@ -74,31 +74,31 @@ namespace Matrix220
 
         private void Btn_IMGPath1_Click(object sender, EventArgs e)
         {
-            // Keeps at most 64 (0x40) lines of config.ini. Every line whose key before '=' is
+            // Keeps at most 64 lines of config.ini. Every line whose key before '=' is
             // IMAGE5_path is replaced with the current path. Other lines are written back
             // unchanged.
-            string[] strArray = new string[0x40];
-            string iMAGE5_Path = this.matrix220.IMAGE5_Path;
+            string[] configs = new string[64];
+            string image5Path = this.matrix220.IMAGE5_Path;
             string path = Application.StartupPath + @"\config.ini";
             StreamReader reader = new StreamReader(path);
             try
             {
-                for (int i = 0; i < 0x40; i++)
+                for (int i = 0; i < configs.Length; i++)
                 {
-                    strArray[i] = reader.ReadLine();
-                    if (strArray[i] == null)
+                    configs[i] = reader.ReadLine();
+                    if (configs[i] == null)
                     {
                         break;
                     }
-                    if (strArray[i].Split(new char[] { '=' })[0] == "IMAGE5_path")
+                    if (configs[i].Split('=')[0] == "IMAGE5_path")
                     {
-                        strArray[i] = "IMAGE5_path=" + iMAGE5_Path;
+                        configs[i] = "IMAGE5_path=" + image5Path;
                     }
                 }
             }
-            catch (Exception exception)
+            catch (Exception ex)
             {
-                this.matrix220.ShowData("Error：" + exception.Message, Color.Red);
+                this.matrix220.ShowData("Error：" + ex.Message, Color.Red);
             }
             reader.Close();
             try
@@ -107,35 +107,35 @@ namespace Matrix220
                 // ones rather than overwriting them in place.
                 File.Delete(path);
             }
-            catch (Exception exception2)
+            catch (Exception ex)
             {
-                this.matrix220.ShowData("Error：" + exception2.Message, Color.Red);
+                this.matrix220.ShowData("Error：" + ex.Message, Color.Red);
             }
             FileStream stream = new FileStream(path, FileMode.OpenOrCreate);
             StreamWriter writer = new StreamWriter(stream);
             try
             {
-                for (int i = 0; i < 0x40; i++)
+                for (int i = 0; i < configs.Length; i++)
                 {
-                    if (strArray[i] == null)
+                    if (configs[i] == null)
                     {
                         break;
                     }
                     // The last line is written without a newline, so the file does not gain a
                     // trailing blank line each time it is saved.
-                    if (i + 1 == strArray.Length || strArray[i + 1] == null)
+                    if (i + 1 == configs.Length || configs[i + 1] == null)
                     {
-                        writer.Write(strArray[i]);
+                        writer.Write(configs[i]);
                     }
                     else
                     {
-                        writer.WriteLine(strArray[i]);
+                        writer.WriteLine(configs[i]);
                     }
                 }
             }
-            catch (Exception exception3)
+            catch (Exception ex)
             {
-                this.matrix220.ShowData("Error：" + exception3.Message, Color.Red);
+                this.matrix220.ShowData("Error：" + ex.Message, Color.Red);
             }
             writer.Close();
             stream.Close();
@@ -321,7 +321,7 @@ namespace Matrix220
         private void listBox_Matrix1_SelectedIndexChanged(object sender, EventArgs e)
         {
             ReleaseCapture();
-            SendMessage(base.Handle, 274, 0xf012, null);
+            SendMessage(base.Handle, WM_SYSCOMMAND, SC_DRAGMOVE, null);
         }
 
         private void listBox_Matrix_SelectedIndexChanged(object sender, EventArgs e)
@@ -330,25 +330,25 @@ namespace Matrix220
             {
                 return;
             }
-            string str = this.listBox_Matrix.SelectedItem.ToString();
-            string filename = this.matrix220.IMAGE5_Path + @"\" + str;
+            string fileName = this.listBox_Matrix.SelectedItem.ToString();
+            string filePath = this.matrix220.IMAGE5_Path + @"\" + fileName;
             Bitmap bitmap = null;
             // File names are split on '_'. The fifth field decides the frame colour:
             // "x_x_x_x_000.bmp" (any case) gives red, and anything else gives lime. A name with
-            // fewer than five fields leaves str3 null.
-            string[] strArray = str.Split(new char[] { '_' });
-            string str3 = null;
+            // fewer than five fields leaves result null.
+            string[] fields = fileName.Split('_');
+            string result = null;
             try
             {
-                str3 = strArray[4];
+                result = fields[4];
             }
-            catch (Exception exception)
+            catch (Exception ex)
             {
-                this.matrix220.ShowData("Error：" + exception.Message, Color.Red);
+                this.matrix220.ShowData("Error：" + ex.Message, Color.Red);
             }
             try
             {
-                FileStream stream = File.OpenRead(filename);
+                FileStream stream = File.OpenRead(filePath);
                 int length = 0;
                 length = (int) stream.Length;
                 byte[] buffer = new byte[length];
@@ -359,7 +359,7 @@ namespace Matrix220
                 image.Dispose();
                 this.pictureBox_Matrix.BackgroundImage?.Dispose();
                 this.pictureBox_Matrix.BackgroundImage = bitmap;
-                if (str3.ToLower() == "000.bmp")
+                if (result.ToLower() == "000.bmp")
                 {
                     this.groupBox_Matrix.BackColor = Color.Red;
                 }
@@ -368,9 +368,9 @@ namespace Matrix220
                     this.groupBox_Matrix.BackColor = Color.Lime;
                 }
             }
-            catch (Exception exception2)
+            catch (Exception ex)
             {
-                this.matrix220.ShowData("Error：" + exception2.Message, Color.Red);
+                this.matrix220.ShowData("Error：" + ex.Message, Color.Red);
             }
         }
 
@@ -383,68 +383,68 @@ namespace Matrix220
             base.Invoke(new Action(delegate {
                 this.TB_IMGPath.Text = this.matrix220.IMAGE5_Path;
             }));
-            new Thread(new ThreadStart(this.Matrix_Image)) { IsBackground = true }.Start();
+            new Thread(this.Matrix_Image) { IsBackground = true }.Start();
         }
 
         private void Matrix_Image()
         {
             int millisecondsTimeout = 200;
-            bool flag = false;
-            bool flag2 = false;
+            bool listedBefore = false;
+            bool unchanged = false;
             // The folder is read again on each pass, so a folder picked later is watched at once.
             // The loop ends when the window is closed.
             string sourceDir = this.matrix220.IMAGE5_Path;
             DirectoryInfo info = null;
-            FileInfo[] fileInfoArray = null;
-            FileInfo[] fileInfoArray2 = null;
+            FileInfo[] files = null;
+            FileInfo[] previousFiles = null;
             while (!base.IsDisposed)
             {
                 try
                 {
                     sourceDir = this.matrix220.IMAGE5_Path;
                     info = new DirectoryInfo(sourceDir);
-                    fileInfoArray = info.GetFiles();
+                    files = info.GetFiles();
                     millisecondsTimeout = 200;
                 }
-                catch (Exception exception)
+                catch (Exception ex)
                 {
-                    this.matrix220.ShowData("Error：" + exception.Message, Color.Red);
-                    // After a failed listing, such as a missing folder, the loop waits 0x7530 ms
-                    // (30 s) before trying again, instead of the normal 200 ms.
-                    millisecondsTimeout = 0x7530;
+                    this.matrix220.ShowData("Error：" + ex.Message, Color.Red);
+                    // After a failed listing, such as a missing folder, the loop waits 30 s before
+                    // trying again, instead of the normal 200 ms.
+                    millisecondsTimeout = 30000;
                     Thread.Sleep(millisecondsTimeout);
                     continue;
                 }
                 Thread.Sleep(millisecondsTimeout);
                 // An empty folder counts as unchanged unless the previous pass listed files, so
                 // the list is cleared once when the last file goes.
-                if (fileInfoArray.Length == 0)
+                if (files.Length == 0)
                 {
-                    flag2 = fileInfoArray2 == null || fileInfoArray2.Length == 0;
+                    unchanged = previousFiles == null || previousFiles.Length == 0;
                 }
                 // This compares the listing with the previous pass, name by name and in order.
-                // flag2 ends true only if both listings have the same length and the same names.
-                // On the first pass flag is false, so flag2 stays false and the list is always
-                // filled once.
-                for (int i = 0; i < fileInfoArray.Length; i++)
+                // unchanged ends true only if both listings have the same length and the same
+                // names. On the first pass listedBefore is false, so unchanged stays false and the
+                // list is always filled once.
+                for (int i = 0; i < files.Length; i++)
                 {
-                    if (flag)
+                    if (listedBefore)
                     {
-                        if (fileInfoArray.Length != fileInfoArray2.Length)
+                        if (files.Length != previousFiles.Length)
                         {
-                            flag2 = false;
+                            unchanged = false;
                             break;
                         }
-                        if (fileInfoArray[i].Name == fileInfoArray2[i].Name)
+                        if (files[i].Name == previousFiles[i].Name)
                         {
-                            flag2 = true;
+                            unchanged = true;
                             continue;
                         }
-                        flag2 = false;
+                        unchanged = false;
                         break;
                     }
                 }
-                if (!flag2)
+                if (!unchanged)
                 {
                     // While the window is hidden, the refresh is skipped, and so is saving the
                     // snapshot below. A change made meanwhile is still pending when the window is
@@ -458,7 +458,7 @@ namespace Matrix220
                         this.listBox_Matrix.Items.Clear();
                     }));
                     base.Invoke(new Action(delegate {
-                        foreach (FileInfo file in fileInfoArray)
+                        foreach (FileInfo file in files)
                         {
                             // Inserting at index 0 reverses the order GetFiles returned, so the
                             // last file listed appears on top.
@@ -480,8 +480,8 @@ namespace Matrix220
                         }));
                     }
                 }
-                flag = true;
-                fileInfoArray2 = fileInfoArray;
+                listedBefore = true;
+                previousFiles = files;
                 Thread.Sleep(millisecondsTimeout);
             }
         }
@@ -498,7 +498,7 @@ namespace Matrix220
         private void pictureBox_Matrix1_MouseDown(object sender, MouseEventArgs e)
         {
             ReleaseCapture();
-            SendMessage(base.Handle, 274, 0xf012, null);
+            SendMessage(base.Handle, WM_SYSCOMMAND, SC_DRAGMOVE, null);
         }
     }
 }

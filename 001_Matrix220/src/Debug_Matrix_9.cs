@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 
-#nullable disable
 namespace Matrix220
 {
   public class Debug_Matrix_9 : Form
@@ -35,22 +34,22 @@ namespace Matrix220
 
     private void Debug_Matrix_1_MouseDown(object sender, MouseEventArgs e)
     {
-      Debug_Matrix_9.ReleaseCapture();
+      ReleaseCapture();
       // Releasing the mouse capture and sending SC_DRAGMOVE lets this borderless form be dragged
       // by pressing anywhere on it.
-      Debug_Matrix_9.SendMessage(this.Handle, 274U, 61458U, (string) null);
+      SendMessage(this.Handle, WM_SYSCOMMAND, SC_DRAGMOVE, null);
     }
 
     private void pictureBox_Matrix1_MouseDown(object sender, MouseEventArgs e)
     {
-      Debug_Matrix_9.ReleaseCapture();
-      Debug_Matrix_9.SendMessage(this.Handle, 274U, 61458U, (string) null);
+      ReleaseCapture();
+      SendMessage(this.Handle, WM_SYSCOMMAND, SC_DRAGMOVE, null);
     }
 
     private void listBox_Matrix1_SelectedIndexChanged(object sender, EventArgs e)
     {
-      Debug_Matrix_9.ReleaseCapture();
-      Debug_Matrix_9.SendMessage(this.Handle, 274U, 61458U, (string) null);
+      ReleaseCapture();
+      SendMessage(this.Handle, WM_SYSCOMMAND, SC_DRAGMOVE, null);
     }
 
     private Matrix220 matrix220 = Application.OpenForms["Matrix220"] as Matrix220;
@@ -61,7 +60,7 @@ namespace Matrix220
     {
       // The folder watch runs on background threads so Load returns at once; they reach the
       // controls only through Invoke.
-      new Thread(new ThreadStart(this.Main_Thread)).Start();
+      new Thread(this.Main_Thread).Start();
     }
 
     private void Debug_Matrix_1_FormClosing(object sender, FormClosingEventArgs e)
@@ -76,7 +75,7 @@ namespace Matrix220
     {
       this.ShowSelect = true;
       this.Invoke((Action) (() => this.TB_IMGPath.Text = this.matrix220.IMAGE9_Path));
-      new Thread(new ThreadStart(this.Matrix_Image)) { IsBackground = true }.Start();
+      new Thread(this.Matrix_Image) { IsBackground = true }.Start();
     }
 
     private void Btn_Mini_Click(object sender, EventArgs e)
@@ -99,34 +98,34 @@ namespace Matrix220
 
     private void Btn_Select1_Click(object sender, EventArgs e)
     {
-      string str = this.matrix220.IMAGE9_Path;
+      string path = this.matrix220.IMAGE9_Path;
       FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
       if (folderBrowserDialog.ShowDialog() == DialogResult.OK)
-        str = folderBrowserDialog.SelectedPath;
+        path = folderBrowserDialog.SelectedPath;
       // If the dialog is cancelled, the path stays as it was.
-      this.TB_IMGPath.Text = str;
+      this.TB_IMGPath.Text = path;
       // This changes the path only in memory. The Save button writes it to config.ini.
       this.matrix220.IMAGE9_Path = this.TB_IMGPath.Text;
     }
 
     private void Btn_IMGPath1_Click(object sender, EventArgs e)
     {
-      string[] strArray = new string[64];
-      string imagE9Path = this.matrix220.IMAGE9_Path;
+      string[] configs = new string[64];
+      string image9Path = this.matrix220.IMAGE9_Path;
       string path = Application.StartupPath + "\\config.ini";
       StreamReader streamReader = new StreamReader(path);
       try
       {
         // Only the first 64 lines of config.ini are read and written back.
-        for (int index = 0; index < 64; ++index)
+        for (int index = 0; index < configs.Length; ++index)
         {
-          strArray[index] = streamReader.ReadLine();
-          if (strArray[index] == null)
+          configs[index] = streamReader.ReadLine();
+          if (configs[index] == null)
             break;
           // The key before '=' must match "IMAGE9_path" exactly, including case. All other lines
           // are kept as they are.
-          if (strArray[index].Split('=')[0] == "IMAGE9_path")
-            strArray[index] = "IMAGE9_path=" + imagE9Path;
+          if (configs[index].Split('=')[0] == "IMAGE9_path")
+            configs[index] = "IMAGE9_path=" + image9Path;
         }
       }
       catch (Exception ex)
@@ -145,17 +144,17 @@ namespace Matrix220
         this.matrix220.ShowData("Error：" + ex.Message, Color.Red);
       }
       FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate);
-      StreamWriter streamWriter = new StreamWriter((Stream) fileStream);
+      StreamWriter streamWriter = new StreamWriter(fileStream);
       try
       {
-        for (int index = 0; index < 64 && strArray[index] != null; ++index)
+        for (int index = 0; index < configs.Length && configs[index] != null; ++index)
         {
           // The last stored line is written without a line break, so the file ends with no
           // trailing newline.
-          if (index + 1 == strArray.Length || strArray[index + 1] == null)
-            streamWriter.Write(strArray[index]);
+          if (index + 1 == configs.Length || configs[index + 1] == null)
+            streamWriter.Write(configs[index]);
           else
-            streamWriter.WriteLine(strArray[index]);
+            streamWriter.WriteLine(configs[index]);
         }
       }
       catch (Exception ex)
@@ -169,20 +168,20 @@ namespace Matrix220
     private void Matrix_Image()
     {
       int millisecondsTimeout = 200;
-      bool flag1 = false;
-      bool flag2 = false;
+      bool listedBefore = false;
+      bool unchanged = false;
       // The folder path is read on each pass, so a folder chosen later is watched at once. The
       // loop ends when the form is closed.
-      string imagE9Path = this.matrix220.IMAGE9_Path;
-      DirectoryInfo directoryInfo = (DirectoryInfo) null;
-      FileInfo[] files = (FileInfo[]) null;
-      FileInfo[] previousFiles = (FileInfo[]) null;
+      string image9Path = this.matrix220.IMAGE9_Path;
+      DirectoryInfo directoryInfo = null;
+      FileInfo[] files = null;
+      FileInfo[] previousFiles = null;
       while (!this.IsDisposed)
       {
         try
         {
-          imagE9Path = this.matrix220.IMAGE9_Path;
-          directoryInfo = new DirectoryInfo(imagE9Path);
+          image9Path = this.matrix220.IMAGE9_Path;
+          directoryInfo = new DirectoryInfo(image9Path);
           files = directoryInfo.GetFiles();
           millisecondsTimeout = 200;
         }
@@ -198,33 +197,34 @@ namespace Matrix220
         Thread.Sleep(millisecondsTimeout);
         // An empty folder counts as unchanged unless the last pass listed files.
         if (files.Length == 0)
-          flag2 = previousFiles == null || previousFiles.Length == 0;
+          unchanged = previousFiles == null || previousFiles.Length == 0;
         // The list is rebuilt only when the file count or any name at the same position differs
-        // from the last pass. On the first pass flag1 is false, so the list is always filled once.
+        // from the last pass. On the first pass listedBefore is false, so the list is always
+        // filled once.
         for (int index = 0; index < files.Length; ++index)
         {
-          if (flag1)
+          if (listedBefore)
           {
             if (files.Length == previousFiles.Length)
             {
               if (files[index].Name == previousFiles[index].Name)
               {
-                flag2 = true;
+                unchanged = true;
               }
               else
               {
-                flag2 = false;
+                unchanged = false;
                 break;
               }
             }
             else
             {
-              flag2 = false;
+              unchanged = false;
               break;
             }
           }
         }
-        if (!flag2)
+        if (!unchanged)
         {
           // While hidden, previousFiles is not updated, so the change is still seen on a later
           // pass.
@@ -236,7 +236,7 @@ namespace Matrix220
               // Inserting each name at the top reverses the GetFiles order, so the last file
               // returned ends up first and is the one selected.
               foreach (FileInfo fileInfo in files)
-                this.listBox_Matrix.Items.Insert(0, (object) fileInfo.Name);
+                this.listBox_Matrix.Items.Insert(0, fileInfo.Name);
             }));
             if (this.listBox_Matrix.Items.Count == 0)
               this.Invoke((Action) (() => this.listBox_Matrix.SelectedIndex = -1));
@@ -249,7 +249,7 @@ namespace Matrix220
             continue;
           }
         }
-        flag1 = true;
+        listedBefore = true;
         previousFiles = files;
         Thread.Sleep(millisecondsTimeout);
       }
@@ -259,17 +259,17 @@ namespace Matrix220
     {
       if (this.listBox_Matrix.SelectedItem == null)
         return;
-      string str1 = this.listBox_Matrix.SelectedItem.ToString();
-      string fileName = this.matrix220.IMAGE9_Path + "\\" + str1;
-      Bitmap bitmap = (Bitmap) null;
-      string[] strArray = str1.Split('_');
-      string str2 = (string) null;
+      string fileName = this.listBox_Matrix.SelectedItem.ToString();
+      string filePath = this.matrix220.IMAGE9_Path + "\\" + fileName;
+      Bitmap bitmap = null;
+      string[] fields = fileName.Split('_');
+      string result = null;
       try
       {
         // The fifth '_'-separated part of the name carries the result, for example
-        // "a_b_c_d_000.bmp" gives "000.bmp". A name with fewer than five parts leaves str2 null
+        // "a_b_c_d_000.bmp" gives "000.bmp". A name with fewer than five parts leaves result null
         // and logs an error.
-        str2 = strArray[4];
+        result = fields[4];
       }
       catch (Exception ex)
       {
@@ -277,18 +277,18 @@ namespace Matrix220
       }
       try
       {
-        FileStream fileStream = File.OpenRead(fileName);
+        FileStream fileStream = File.OpenRead(filePath);
         int count = (int) fileStream.Length;
         byte[] buffer = new byte[count];
         fileStream.Read(buffer, 0, count);
         fileStream.Close();
-        Image image = Image.FromStream((Stream) new MemoryStream(buffer));
+        Image image = Image.FromStream(new MemoryStream(buffer));
         bitmap = new Bitmap(image);
         image.Dispose();
         this.pictureBox_Matrix.BackgroundImage?.Dispose();
-        this.pictureBox_Matrix.BackgroundImage = (Image) bitmap;
+        this.pictureBox_Matrix.BackgroundImage = bitmap;
         // Only "000.bmp", ignoring case, colours the frame red.
-        if (str2.ToLower() == "000.bmp")
+        if (result.ToLower() == "000.bmp")
           this.groupBox_Matrix.BackColor = Color.Red;
         else
           this.groupBox_Matrix.BackColor = Color.Lime;
@@ -363,17 +363,17 @@ namespace Matrix220
       this.pictureBox_Matrix.TabIndex = 10;
       this.pictureBox_Matrix.TabStop = false;
       this.pictureBox_Matrix.MouseDown += new MouseEventHandler(this.pictureBox_Matrix1_MouseDown);
-      this.groupBox_Matrix.Controls.Add((Control) this.pictureBox_Matrix);
-      this.groupBox_Matrix.Controls.Add((Control) this.listBox_Matrix);
+      this.groupBox_Matrix.Controls.Add(this.pictureBox_Matrix);
+      this.groupBox_Matrix.Controls.Add(this.listBox_Matrix);
       this.groupBox_Matrix.Location = new Point(12, 34);
       this.groupBox_Matrix.Name = "groupBox_Matrix";
       this.groupBox_Matrix.Size = new Size(1000, 674);
       this.groupBox_Matrix.TabIndex = 12;
       this.groupBox_Matrix.TabStop = false;
-      this.groupBox_debug_Matrix1.Controls.Add((Control) this.label2);
-      this.groupBox_debug_Matrix1.Controls.Add((Control) this.Btn_Select1);
-      this.groupBox_debug_Matrix1.Controls.Add((Control) this.Btn_IMGPath1);
-      this.groupBox_debug_Matrix1.Controls.Add((Control) this.TB_IMGPath);
+      this.groupBox_debug_Matrix1.Controls.Add(this.label2);
+      this.groupBox_debug_Matrix1.Controls.Add(this.Btn_Select1);
+      this.groupBox_debug_Matrix1.Controls.Add(this.Btn_IMGPath1);
+      this.groupBox_debug_Matrix1.Controls.Add(this.TB_IMGPath);
       this.groupBox_debug_Matrix1.Font = new Font("宋体", 9f, FontStyle.Regular, GraphicsUnit.Point, (byte) 134);
       this.groupBox_debug_Matrix1.Location = new Point(18, 714);
       this.groupBox_debug_Matrix1.Name = "groupBox_debug_Matrix1";
@@ -440,11 +440,11 @@ namespace Matrix220
       this.AutoScaleMode = AutoScaleMode.Font;
       this.ClientSize = new Size(1027, 870);
       this.ControlBox = false;
-      this.Controls.Add((Control) this.label1);
-      this.Controls.Add((Control) this.groupBox_debug_Matrix1);
-      this.Controls.Add((Control) this.Btn_Close);
-      this.Controls.Add((Control) this.Btn_Mini);
-      this.Controls.Add((Control) this.groupBox_Matrix);
+      this.Controls.Add(this.label1);
+      this.Controls.Add(this.groupBox_debug_Matrix1);
+      this.Controls.Add(this.Btn_Close);
+      this.Controls.Add(this.Btn_Mini);
+      this.Controls.Add(this.groupBox_Matrix);
       this.FormBorderStyle = FormBorderStyle.None;
       this.Name = nameof (Debug_Matrix_9);
       this.StartPosition = FormStartPosition.CenterScreen;
