@@ -213,7 +213,7 @@ namespace Matrix220
         private void Matrix_Image()
         {
             int SleepTime = 200;
-            bool tryAgain = false, tryAgain1 = false;
+            bool listedBefore = false, unchanged = false;
             string path = matrix220.IMAGE1_Path;
             DirectoryInfo dir = null;
             FileInfo[] oldfiles = null;
@@ -238,34 +238,34 @@ namespace Matrix220
                 if (files.Length == 0)
                 {
                     // An empty folder is a change only when the last pass listed files.
-                    tryAgain1 = oldfiles == null || oldfiles.Length == 0;
+                    unchanged = oldfiles == null || oldfiles.Length == 0;
                 }
                 for (int i = 0; i < files.Length; i++)
                 {
-                    if (tryAgain)
+                    if (listedBefore)
                     {
                         if (files.Length != oldfiles.Length)
                         {
-                            tryAgain1 = false;
+                            unchanged = false;
                             break;
                         }
                         else
                         {
                             if (files[i].Name == oldfiles[i].Name)
                             {
-                                tryAgain1 = true;
+                                unchanged = true;
                             }
                             else
                             {
-                                tryAgain1 = false;
+                                unchanged = false;
                                 break;
                             }
                         }
                     }
                 }
-                // tryAgain1 stays true after the first pass unless a difference is found, so an
+                // unchanged stays true after the first pass unless a difference is found, so an
                 // unchanged folder causes no UI work.
-                if (!tryAgain1)
+                if (!unchanged)
                 {
                     // While the window is hidden, no list updates are made. The snapshot does not
                     // advance either, so changes made while hidden are shown once it is shown
@@ -303,7 +303,7 @@ namespace Matrix220
                         }));
                     }
                 }
-                tryAgain = true;
+                listedBefore = true;
                 oldfiles = files;
                 Thread.Sleep(SleepTime);
             }
@@ -325,11 +325,11 @@ namespace Matrix220
             string FileName = listBox_Matrix.SelectedItem.ToString();
             string PATH = matrix220.IMAGE1_Path + @"\" + FileName;
             Bitmap bitmap = null;
-            string[] strss = FileName.Split('_');
+            string[] fields = FileName.Split('_');
             string SendResult = null;
             try
             {
-                SendResult = strss[4];
+                SendResult = fields[4];
             }
             catch (Exception ex)
             {

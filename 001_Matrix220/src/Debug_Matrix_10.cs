@@ -113,10 +113,10 @@ namespace Matrix220
         private void Btn_Select1_Click(object sender, EventArgs e)
         {
             string rootpath = matrix220.IMAGE10_Path;
-            FolderBrowserDialog path = new FolderBrowserDialog();
-            if (path.ShowDialog() == DialogResult.OK)
+            FolderBrowserDialog dialog = new FolderBrowserDialog();
+            if (dialog.ShowDialog() == DialogResult.OK)
             {
-                rootpath = path.SelectedPath;
+                rootpath = dialog.SelectedPath;
             }
             // If the dialog is cancelled, rootpath keeps the shared path, so the text box and the
             // shared path stay as they were.
@@ -127,27 +127,27 @@ namespace Matrix220
         private void Btn_IMGPath1_Click(object sender, EventArgs e)
         {
             // Only the first 64 lines of config.ini are kept and written back.
-            string[] arry_iniFoxTong = new string[64];
+            string[] ini_lines = new string[64];
             //读取界面文本
-            string GB_IMGPath = matrix220.IMAGE10_Path;
-            string rootpath = System.Windows.Forms.Application.StartupPath + @"\config.ini";
+            string IMGPath = matrix220.IMAGE10_Path;
+            string iniPath = System.Windows.Forms.Application.StartupPath + @"\config.ini";
             //从文件中读取信息
-            StreamReader sr = new StreamReader(rootpath);
+            StreamReader sr = new StreamReader(iniPath);
             try
             {
                 //将配置文件信息读取出来保存到数组中
                 for (int a = 0; a < 64; a++)
                 {
-                    arry_iniFoxTong[a] = sr.ReadLine();
-                    if (arry_iniFoxTong[a] == null)
+                    ini_lines[a] = sr.ReadLine();
+                    if (ini_lines[a] == null)
                     {
                         break;
                     }
                     // Only a key that matches "IMAGE10_path" exactly before the first '=' is
                     // replaced. All other lines are kept unchanged.
-                    if (arry_iniFoxTong[a].Split('=')[0] == "IMAGE10_path")
+                    if (ini_lines[a].Split('=')[0] == "IMAGE10_path")
                     {
-                        arry_iniFoxTong[a] = "IMAGE10_path" + "=" + GB_IMGPath;
+                        ini_lines[a] = "IMAGE10_path" + "=" + IMGPath;
                     }
                 }
             }
@@ -161,14 +161,14 @@ namespace Matrix220
             {
                 // The old file is deleted and then recreated, so the rewritten content never
                 // leaves stale text behind.
-                File.Delete(rootpath);
+                File.Delete(iniPath);
             }
             catch (Exception ee)
             {
                 matrix220.ShowData("Error：" + ee.Message, Color.Red);
             }
 
-            FileStream fs = new FileStream(rootpath, FileMode.OpenOrCreate);
+            FileStream fs = new FileStream(iniPath, FileMode.OpenOrCreate);
 
             StreamWriter sw = new StreamWriter(fs);
 
@@ -177,19 +177,19 @@ namespace Matrix220
                 //把数组里的数据写入配置文件
                 for (int a = 0; a < 64; a++)
                 {
-                    if (arry_iniFoxTong[a] == null)
+                    if (ini_lines[a] == null)
                     {
                         break;
                     }
                     // The last line is written without a newline, so the file does not gain a
                     // blank line at the end.
-                    if (a + 1 == arry_iniFoxTong.Length || arry_iniFoxTong[a + 1] == null)
+                    if (a + 1 == ini_lines.Length || ini_lines[a + 1] == null)
                     {
-                        sw.Write(arry_iniFoxTong[a]);
+                        sw.Write(ini_lines[a]);
                     }
                     else
                     {
-                        sw.WriteLine(arry_iniFoxTong[a]);
+                        sw.WriteLine(ini_lines[a]);
                     }
                 }
             }
@@ -203,13 +203,13 @@ namespace Matrix220
 
         private void Matrix_Image()
         {
-            int time1 = 200;
+            int sleepTime = 200;
             bool first_in = false;
-            bool result = false;
+            bool unchanged = false;
             // The path is read on each pass, so a folder chosen later is watched at once. The
             // loop ends when the window is closed.
             string IMAGE10_Path = matrix220.IMAGE10_Path;
-            DirectoryInfo file = null;
+            DirectoryInfo folder = null;
             FileInfo[] files = null;
             FileInfo[] file_ago = null;
             while (!IsDisposed)
@@ -217,25 +217,25 @@ namespace Matrix220
                 try
                 {
                     IMAGE10_Path = matrix220.IMAGE10_Path;
-                    file = new DirectoryInfo(IMAGE10_Path);
+                    folder = new DirectoryInfo(IMAGE10_Path);
                     //获取指定路径下面的所有文件
-                    files = file.GetFiles();
-                    time1 = 200;
+                    files = folder.GetFiles();
+                    sleepTime = 200;
                 }
                 catch (Exception ee)
                 {
                     matrix220.ShowData("Error：" + ee.Message, Color.Red);
                     // If the folder cannot be read, wait 30 seconds before retrying instead of the
                     // usual 200 ms.
-                    time1 = 1000 * 30;
-                    Thread.Sleep(time1);
+                    sleepTime = 1000 * 30;
+                    Thread.Sleep(sleepTime);
                     continue;
                 }
-                Thread.Sleep(time1);
+                Thread.Sleep(sleepTime);
                 if (files.Length == 0)
                 {
                     // Empty is a change only when the last snapshot held files.
-                    result = file_ago == null || file_ago.Length == 0;
+                    unchanged = file_ago == null || file_ago.Length == 0;
                 }
                 // A pass counts as unchanged only if the file count and every name, in order,
                 // match the last snapshot. On the first pass first_in is false, so the list is
@@ -246,28 +246,28 @@ namespace Matrix220
                     {
                         if (files.Length != file_ago.Length)
                         {
-                            result = false;
+                            unchanged = false;
                             break;
                         }
                         if (files[n].Name == file_ago[n].Name)
                         {
-                            result = true;
+                            unchanged = true;
                         }
                         else
                         {
-                            result = false;
+                            unchanged = false;
                             break;
                         }
                     }
                 }
-                if (result == false)
+                if (unchanged == false)
                 {
                     // While the window is hidden, skip the refresh. The jump goes past the
                     // snapshot update, so the change is still seen and shown once ShowSelect is
                     // true again.
                     if (ShowSelect == false)
                     {
-                        Thread.Sleep(time1);
+                        Thread.Sleep(sleepTime);
                         continue;
                     }
                     //Cross-Thread Safe
@@ -306,7 +306,7 @@ namespace Matrix220
                 }
                 first_in = true;
                 file_ago = files;
-                Thread.Sleep(time1);
+                Thread.Sleep(sleepTime);
             }
         }
 
@@ -319,14 +319,14 @@ namespace Matrix220
             string name = this.listBox_Matrix.SelectedItem.ToString();
             string filename = matrix220.IMAGE10_Path + @"\" + name;
             Bitmap origImage = null;
-            string[] buffer = name.Split('_');
+            string[] fields = name.Split('_');
             string code = null;
             try
             {
                 // The fifth '_' field of the file name is the result code, with its extension. For
                 // example, "a_b_c_d_000.bmp" gives "000.bmp". A name with fewer than five fields
                 // is reported through ShowData.
-                code = buffer[4];
+                code = fields[4];
             }
             catch (Exception ee)
             {

@@ -224,9 +224,9 @@ namespace Matrix220
         {
             // The folder is polled about every 200 ms. After a folder read error the loop waits 30
             // s before trying again.
-            int ReadPictur_thread_slee = 200;
+            int ReadPicture_thread_sleep = 200;
             bool First_Compar_Flag = false;
-            bool Compar_Flag = false;
+            bool unchanged = false;
 
             // The path is read again on each pass, so a later change of IMAGE11_Path is seen at
             // once. The loop ends when the window is closed.
@@ -243,58 +243,58 @@ namespace Matrix220
                     path = matrix220.IMAGE11_Path;
                     theFolder = new DirectoryInfo(path);
                     fileInfo = theFolder.GetFiles();                                                                          //获取文件名列表
-                    ReadPictur_thread_slee = 200;
+                    ReadPicture_thread_sleep = 200;
                 }
                 catch (Exception ex)
                 {
                     this.matrix220.ShowData("Error：" + ex.Message, System.Drawing.Color.Red);
-                    ReadPictur_thread_slee = 30000;
-                    Thread.Sleep(ReadPictur_thread_slee);
+                    ReadPicture_thread_sleep = 30000;
+                    Thread.Sleep(ReadPicture_thread_sleep);
                     continue;
                 }
 
-                Thread.Sleep(ReadPictur_thread_slee);
+                Thread.Sleep(ReadPicture_thread_sleep);
 
-                // An empty folder leaves Compar_Flag true, so the list is not redrawn on that
+                // An empty folder leaves unchanged true, so the list is not redrawn on that
                 // pass, unless the last pass listed files.
                 if (fileInfo.Length == 0)
                 {
-                    Compar_Flag = Last_fileInfo == null || Last_fileInfo.Length == 0;
+                    unchanged = Last_fileInfo == null || Last_fileInfo.Length == 0;
                 }
 
                 // Names are compared index by index with the previous pass, and any difference in
                 // count or name triggers a refresh. On the first pass nothing is compared and
-                // Compar_Flag is still false, so the list is filled.
+                // unchanged is still false, so the list is filled.
                 for (int FileName_count = 0; FileName_count < fileInfo.Length; ++FileName_count)                        //图片读取
                 {
                     if (First_Compar_Flag == true)                                                                      //开始的第一次不能对比所以跳过
                     {
                         if (fileInfo.Length != Last_fileInfo.Length)                                               //路径的图片数量与上一次不一致 数量不同肯定也要刷新 可以直接跳出
                         {
-                            Compar_Flag = false;
+                            unchanged = false;
                             break;
                         }
 
                         if (fileInfo[FileName_count].Name == Last_fileInfo[FileName_count].Name)                //路径的原有图片没有增加  需要两两对比
                         {
-                            Compar_Flag = true;
+                            unchanged = true;
                             continue;
                         }
                         else
                         {
-                            Compar_Flag = false;
+                            unchanged = false;
                             break;
                         }
                     }
                 }
 
-                if (Compar_Flag == false)
+                if (unchanged == false)
                 {
                     if (ShowSelect == false)
                     {
                         // The continue skips the update of Last_fileInfo below, so a change made
                         // while the form is hidden is still detected once it is shown again.
-                        Thread.Sleep(ReadPictur_thread_slee);                                                           //隐藏和关闭调试页面时不刷新图片列表
+                        Thread.Sleep(ReadPicture_thread_sleep);                                                         //隐藏和关闭调试页面时不刷新图片列表
                         continue;
                     }
 
@@ -335,7 +335,7 @@ namespace Matrix220
                 First_Compar_Flag = true;
                 Last_fileInfo = fileInfo;                                                                               //记录上次的文件名数据
 
-                Thread.Sleep(ReadPictur_thread_slee);
+                Thread.Sleep(ReadPicture_thread_sleep);
             }
         }
 

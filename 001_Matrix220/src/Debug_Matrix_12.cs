@@ -194,8 +194,8 @@ namespace Matrix220
         private void Matrix_Image()
         {
             int ms = 200;
-            bool Cmd_Flag = false;
-            bool Now_Flag = false;
+            bool listedBefore = false;
+            bool unchanged = false;
             // The path is read on each scan, so a folder chosen later is watched at once, as the
             // image loader uses it. The loop ends when the window is closed.
             string path = matrix220.IMAGE12_Path;
@@ -221,23 +221,23 @@ namespace Matrix220
                     continue;
                 }
                 Thread.Sleep(ms);
-                // An empty folder never enters the loop below, so Now_Flag is set here to keep the
+                // An empty folder never enters the loop below, so unchanged is set here to keep the
                 // list from being cleared again on every scan; the list is still cleared once
                 // when the last scan listed files.
                 if (thefileInfo.Length == 0)
                 {
-                    Now_Flag = thefileInfo_cmp == null || thefileInfo_cmp.Length == 0;
+                    unchanged = thefileInfo_cmp == null || thefileInfo_cmp.Length == 0;
                 }
                 for (int i = 0; i < thefileInfo.Length; i++)
                 {
-                    if (Cmd_Flag == true)
+                    if (listedBefore == true)
                     {
                         // Lengths are compared only from the second scan on, because
                         // thefileInfo_cmp stays null until the first pass ends; on the first pass
-                        // Now_Flag stays false, so the list is filled once.
+                        // unchanged stays false, so the list is filled once.
                         if (thefileInfo.Length != thefileInfo_cmp.Length)
                         {
-                            Now_Flag = false;
+                            unchanged = false;
                             break;//当图片数量不匹配时，触发更新，跳出循环
                         }
                         else
@@ -246,17 +246,17 @@ namespace Matrix220
                             // order also count as a change and refill the list.
                             if (thefileInfo[i].Name == thefileInfo_cmp[i].Name)
                             {
-                                Now_Flag = true;
+                                unchanged = true;
                             }
                             else
                             {
-                                Now_Flag = false;
+                                unchanged = false;
                                 break;//当有一张图片不匹表，触发更新，跳出循环
                             }
                         }
                     }
                 }
-                if (Now_Flag == false)
+                if (unchanged == false)
                 {
                     // While the window is hidden no refresh is made, and the snapshot below is
                     // not taken; changes made while hidden therefore show when it is shown
@@ -296,7 +296,7 @@ namespace Matrix220
                         }));
                     }
                 }
-                Cmd_Flag = true;//置位
+                listedBefore = true;//置位
                 thefileInfo_cmp = thefileInfo;
 
                 Thread.Sleep(ms);

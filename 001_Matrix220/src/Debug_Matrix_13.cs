@@ -144,10 +144,10 @@ namespace Matrix220
         private void Btn_Select1_Click(object sender, EventArgs e)
         {
             string folder = null;
-            FolderBrowserDialog file = new FolderBrowserDialog();
-            if (file.ShowDialog() == DialogResult.OK)
+            FolderBrowserDialog dialog = new FolderBrowserDialog();
+            if (dialog.ShowDialog() == DialogResult.OK)
             {
-                folder = file.SelectedPath;
+                folder = dialog.SelectedPath;
             }
 
             if (folder == null)
@@ -245,19 +245,19 @@ namespace Matrix220
             // the path on each pass, until the window is closed.
             int sleep_time = 200;
             bool First = false;
-            bool empty = false;
+            bool unchanged = false;
             string path = matrix220.IMAGE13_Path;
-            DirectoryInfo direct = null;
+            DirectoryInfo directory = null;
             FileInfo[] files = null;
-            FileInfo[] files1 = null;
+            FileInfo[] lastFiles = null;
 
             while (!IsDisposed)
             {
                 try
                 {
                     path = matrix220.IMAGE13_Path;
-                    direct = new DirectoryInfo(path);
-                    files = direct.GetFiles();
+                    directory = new DirectoryInfo(path);
+                    files = directory.GetFiles();
 
                     sleep_time = 200;
 
@@ -275,7 +275,7 @@ namespace Matrix220
 
                 if (files.Length == 0)
                 {
-                    empty = files1 == null || files1.Length == 0;           //如果文件夹为空
+                    unchanged = lastFiles == null || lastFiles.Length == 0; //如果文件夹为空
                 }
 
                 // This compares the new listing with the previous one by position. A different
@@ -285,23 +285,23 @@ namespace Matrix220
                 {
                     if (First == true)
                     {
-                        if (files.Length != files1.Length)    //如果文件夹内图片数量改变
+                        if (files.Length != lastFiles.Length) //如果文件夹内图片数量改变
                         {
-                            empty = false;
+                            unchanged = false;
                             break;
                         }
-                        else if (files[i].Name == files1[i].Name)   //如果两次新增文件名相同
+                        else if (files[i].Name == lastFiles[i].Name) //如果两次新增文件名相同
                         {
-                            empty = true;
+                            unchanged = true;
                         }
                         else                                        //否则
                         {
-                            empty = false;
+                            unchanged = false;
                             break;
                         }
                     }
                 }
-                if (empty == false)
+                if (unchanged == false)
                 {
                     // While the window is hidden, nothing is refreshed and the previous snapshot
                     // is kept.
@@ -339,7 +339,7 @@ namespace Matrix220
 
                 }
                 First = true;
-                files1 = files;
+                lastFiles = files;
 
                 Thread.Sleep(sleep_time);
             }

@@ -217,7 +217,7 @@ namespace Matrix220
         {
             int SleepTime = 200;
             bool FirstLoad = false;
-            bool temp_file = false;
+            bool unchanged = false;
 
             // The folder is read on each pass, so picking a new folder later changes what this
             // loop watches at once. The loop ends when the window is closed.
@@ -256,7 +256,7 @@ namespace Matrix220
                 // the previous pass listed files.
                 if (files.Length == 0)
                 {
-                    temp_file = files_cp == null || files_cp.Length == 0; //证明:追踪的文件夹内是空的
+                    unchanged = files_cp == null || files_cp.Length == 0; //证明:追踪的文件夹内是空的
                 }
 
                 // Compares names position by position with the previous pass. A different file
@@ -269,18 +269,18 @@ namespace Matrix220
                     {
                         if (files.Length != files_cp.Length)
                         {
-                            temp_file = false;
+                            unchanged = false;
                             break;
                         }
                         else
                         {
                             if (files[ii].Name == files_cp[ii].Name)
                             {
-                                temp_file = true;
+                                unchanged = true;
                             }
                             else
                             {
-                                temp_file = false;
+                                unchanged = false;
                                 break;
                             }
 
@@ -288,7 +288,7 @@ namespace Matrix220
                     }
                 }
 
-                if (temp_file == false)
+                if (unchanged == false)
                 {
                     // While the window is hidden, the list is not refreshed. The snapshot is also
                     // not updated, so the change is still seen and shown once the window is

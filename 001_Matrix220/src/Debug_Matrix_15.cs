@@ -188,7 +188,7 @@ namespace Matrix220
         {
             int time_ms = 200;
             bool flag_image_setup = false;
-            bool flag_image = false;
+            bool unchanged = false;
             // The path is read on each scan, so changing IMAGE15_Path later redirects this loop at
             // once. The loop ends when the window is closed.
             string image_path = matrix220.IMAGE15_Path;
@@ -224,11 +224,11 @@ namespace Matrix220
                 // An empty folder counts as unchanged, unless the last scan found files.
                 if (files.Length == 0)
                 {
-                    flag_image = last_file == null || last_file.Length == 0;
+                    unchanged = last_file == null || last_file.Length == 0;
                 }
                 // Files are compared by position and name only. A file replaced under the same
                 // name at the same index is not seen as a change. On the first pass
-                // flag_image_setup is false, so flag_image stays false and the list is always
+                // flag_image_setup is false, so unchanged stays false and the list is always
                 // filled once.
                 for (int count = 0; count < files.Length; count++)
                 {
@@ -237,7 +237,7 @@ namespace Matrix220
                         //如果文件数量与上次循环不同
                         if (files.Length != last_file.Length)
                         {
-                            flag_image = false;
+                            unchanged = false;
                             break;
                         }
                         else
@@ -245,17 +245,17 @@ namespace Matrix220
                             //判断文件的名字
                             if (files[count].Name == last_file[count].Name)
                             {
-                                flag_image = true;
+                                unchanged = true;
                             }
                             else
                             {
-                                flag_image = false;
+                                unchanged = false;
                                 break;
                             }
                         }
                     }
                 }
-                if (flag_image == false)
+                if (unchanged == false)
                 {
                     // While the window is hidden the redraw is skipped. The continue also skips
                     // saving last_file, so the change is still pending when ShowSelect is true
@@ -299,7 +299,7 @@ namespace Matrix220
             if (listBox_Matrix.SelectedItem == null)
                 return;
             string selectText = listBox_Matrix.SelectedItem.ToString();
-            string log_path = matrix220.IMAGE15_Path + "\\" + selectText;
+            string file_path = matrix220.IMAGE15_Path + "\\" + selectText;
             Bitmap img = null;
 
             // The state is the fifth '_'-separated field of the file name. For example,
@@ -319,7 +319,7 @@ namespace Matrix220
             try
             {
                 //打开读取文件
-                FileStream fileStream = File.OpenRead(log_path);
+                FileStream fileStream = File.OpenRead(file_path);
                 int streamLength = 0;
                 // 获取文件长度
                 streamLength = (int)fileStream.Length;

@@ -118,12 +118,12 @@ namespace Matrix220
             string[] str = new string[64];
             string path = matrix220.IMAGE16_Path;
             string configPath = System.Windows.Forms.Application.StartupPath + "\\config.ini";
-            StreamReader srReadCounter = new StreamReader(configPath);
+            StreamReader configReader = new StreamReader(configPath);
             try
             {
                 for (int i = 0; i < 64; ++i)
                 {
-                    str[i] = srReadCounter.ReadLine();
+                    str[i] = configReader.ReadLine();
                     if (str[i] == null)
                         break; //如果没有下一行，跳出
                     if (str[i].Split('=')[0] == "IMAGE16_path")
@@ -136,7 +136,7 @@ namespace Matrix220
             {
                 matrix220.ShowData("Error：" + ex.Message, Color.Red);
             }
-            srReadCounter.Close();   //关闭读取  
+            configReader.Close();    //关闭读取  
 
             //写入之前先删除原文件
             try
@@ -152,8 +152,8 @@ namespace Matrix220
             }
 
             //写入
-            FileStream fsWriteCounter = new FileStream(configPath, FileMode.OpenOrCreate);
-            StreamWriter srWriteCounter = new StreamWriter(fsWriteCounter);
+            FileStream configStream = new FileStream(configPath, FileMode.OpenOrCreate);
+            StreamWriter configWriter = new StreamWriter(configStream);
             try
             {
                 for (int i = 0; i < 64; ++i)
@@ -164,17 +164,17 @@ namespace Matrix220
                     // empty line on each save. When all 64 slots are filled, the 64th is the
                     // last line.
                     if (i + 1 == str.Length || str[i + 1] == null)
-                        srWriteCounter.Write(str[i]);//最后一行不添加\n
+                        configWriter.Write(str[i]);//最后一行不添加\n
                     else
-                        srWriteCounter.WriteLine(str[i]);
+                        configWriter.WriteLine(str[i]);
                 }
             }
             catch (Exception ex)
             {
                 matrix220.ShowData("Error：" + ex.Message, Color.Red);
             }
-            srWriteCounter.Close();  //关闭写入
-            fsWriteCounter.Close();
+            configWriter.Close();    //关闭写入
+            configStream.Close();
         }
 
         /// <summary>
@@ -187,9 +187,9 @@ namespace Matrix220
         {
             const int CONST_TIM = 200; //刷新间隔200ms
             int readTime = 200;
-            bool en = false;
-            bool en_mix = false;
-            string path_1 = matrix220.IMAGE16_Path;
+            bool listedBefore = false;
+            bool unchanged = false;
+            string path = matrix220.IMAGE16_Path;
             DirectoryInfo folder = null;
             FileInfo[] files = null;//获取文件
             FileInfo[] lastFiles = null;
@@ -197,8 +197,8 @@ namespace Matrix220
             {
                 try
                 {
-                    path_1 = matrix220.IMAGE16_Path;
-                    folder = new DirectoryInfo(path_1); //指向源路径
+                    path = matrix220.IMAGE16_Path;
+                    folder = new DirectoryInfo(path); //指向源路径
                     files = folder.GetFiles(); //获取源路径下的所有文件
                     readTime = CONST_TIM;
                 }
@@ -212,33 +212,33 @@ namespace Matrix220
                 Thread.Sleep(readTime);//通过循环每200ms读取和显示文件夹下的内容
                 if (files.Length == 0) //如果文件夹为空
                 {
-                    en_mix = lastFiles == null || lastFiles.Length == 0;
+                    unchanged = lastFiles == null || lastFiles.Length == 0;
                 }
                 // Names are compared position by position with the previous listing, so a rename
-                // or a different count counts as a change. On the first pass en is false, so
-                // en_mix stays false and the list is filled once.
+                // or a different count counts as a change. On the first pass listedBefore is false,
+                // so unchanged stays false and the list is filled once.
                 for (int i = 0; i < files.Length; ++i)
                 {
-                    if (en)
+                    if (listedBefore)
                     {
                         if (files.Length != lastFiles.Length)
                         {
-                            en_mix = false;
+                            unchanged = false;
                             break;
                         }
                         if (files[i].Name == lastFiles[i].Name)
                         {
-                            en_mix = true;
+                            unchanged = true;
                         }
                         else
                         {
-                            en_mix = false;
+                            unchanged = false;
                             break;
                         }
                     }
                 }
 
-                if (en_mix == false)
+                if (unchanged == false)
                 {
                     // While the window is hidden, changes are skipped. The snapshot does not
                     // advance either, so a change made while hidden is shown after Show.
@@ -263,7 +263,7 @@ namespace Matrix220
                     else
                         this.Invoke(new Action(() => { listBox_Matrix.SelectedIndex = 0; }));
                 }
-                en = true;
+                listedBefore = true;
                 lastFiles = files;
                 Thread.Sleep(readTime);
             }
@@ -272,21 +272,21 @@ namespace Matrix220
         /// <summary>
         /// The file name is split on '_' and the fifth part decides the colour. For example,
         /// "a_b_c_d_000.bmp" gives "000.bmp", which turns the frame red; any other fifth part turns
-        /// it lime. With fewer than five parts, bit stays null, and the colour step throws into the
-        /// catch after the image is already shown.
+        /// it lime. With fewer than five parts, code stays null, and the colour step throws into
+        /// the catch after the image is already shown.
         /// </summary>
         private void listBox_Matrix_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (listBox_Matrix.SelectedItem == null)
                 return;
-            string s = listBox_Matrix.SelectedItem.ToString(); //取出内容
-            string isImagePath = matrix220.IMAGE16_Path + "\\" + s; //路径
+            string name = listBox_Matrix.SelectedItem.ToString(); //取出内容
+            string imagePath = matrix220.IMAGE16_Path + "\\" + name; //路径
             Bitmap image = null;
-            string[] str = s.Split('_');
-            string bit = null;
+            string[] fields = name.Split('_');
+            string code = null;
             try
             {
-                bit = str[4];
+                code = fields[4];
             }
             catch (Exception ex)
             {
@@ -296,7 +296,7 @@ namespace Matrix220
             {
                 // The whole file is copied into memory and the stream is closed, so the image does
                 // not keep the file locked while the station writes new files.
-                FileStream fs = File.OpenRead(isImagePath);
+                FileStream fs = File.OpenRead(imagePath);
                 int filelength = 0;
                 filelength = (int)fs.Length; //获得文件长度 
                 Byte[] image1 = new Byte[filelength]; //建立一个字节数组 
@@ -307,7 +307,7 @@ namespace Matrix220
                 result.Dispose();
                 pictureBox_Matrix.BackgroundImage?.Dispose();
                 pictureBox_Matrix.BackgroundImage = image;
-                if (bit.ToLower() == "000.bmp")
+                if (code.ToLower() == "000.bmp")
                     groupBox_Matrix.BackColor = Color.Red;
                 else
                     groupBox_Matrix.BackColor = Color.Lime;

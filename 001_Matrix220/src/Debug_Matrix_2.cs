@@ -197,14 +197,14 @@ namespace Matrix220
         /// </summary>
         void Matrix_Image()
         {
-            int ShowTime = 200;
-            bool Pass = false;
-            bool Pass_Finally = false;
+            int SleepTime = 200;
+            bool listedBefore = false;
+            bool unchanged = false;
 
             string path = matrix220.IMAGE2_Path;
             DirectoryInfo theFolder = null;
-            FileInfo[] dirInfo = null;
-            FileInfo[] dirlast = null;
+            FileInfo[] files = null;
+            FileInfo[] lastFiles = null;
 
             while (!IsDisposed)
             {
@@ -212,57 +212,57 @@ namespace Matrix220
                 {
                     path = matrix220.IMAGE2_Path;
                     theFolder = new DirectoryInfo(path);
-                    dirInfo = theFolder.GetFiles();
-                    ShowTime = 200;
+                    files = theFolder.GetFiles();
+                    SleepTime = 200;
                 }
                 catch (Exception ex)
                 {
                     matrix220.ShowData("Error：" + ex.Message, Color.Red);
                     // After a folder error it waits 30000 ms before retrying instead of the normal
                     // 200 ms.
-                    ShowTime = 30000;
-                    Thread.Sleep(ShowTime);
+                    SleepTime = 30000;
+                    Thread.Sleep(SleepTime);
                     continue;
                 }
-                Thread.Sleep(ShowTime);
-                if (dirInfo.Length == 0)
+                Thread.Sleep(SleepTime);
+                if (files.Length == 0)
                 {
-                    Pass_Finally = dirlast == null || dirlast.Length == 0;
+                    unchanged = lastFiles == null || lastFiles.Length == 0;
                 }
-                // The comparison runs only after the first pass (Pass set), so the first listing
-                // always rebuilds the list. An empty folder skips the rebuild unless the last
-                // pass listed files.
-                for (int i = 0; i < dirInfo.Length; i++)
+                // The comparison runs only after the first pass (listedBefore set), so the first
+                // listing always rebuilds the list. An empty folder skips the rebuild unless the
+                // last pass listed files.
+                for (int i = 0; i < files.Length; i++)
                 {
-                    if (Pass)
+                    if (listedBefore)
                     {
-                        if (dirInfo.Length != dirlast.Length)
+                        if (files.Length != lastFiles.Length)
                         {
-                            Pass_Finally = false;
+                            unchanged = false;
                             break;
                         }
                         else
                         {
-                            if (dirInfo[i].Name == dirlast[i].Name)
+                            if (files[i].Name == lastFiles[i].Name)
                             {
-                                Pass_Finally = true;
+                                unchanged = true;
                             }
                             else
                             {
-                                Pass_Finally = false;
+                                unchanged = false;
                                 break;
                             }
                         }
                     }
                 }
                 // While the window is hidden (ShowSelect false) the list is not rebuilt, and
-                // dirlast does not advance either, so changes made while hidden show once it is
+                // lastFiles does not advance either, so changes made while hidden show once it is
                 // shown again.
-                if (!Pass_Finally)
+                if (!unchanged)
                 {
                     if (!ShowSelect)
                     {
-                        Thread.Sleep(ShowTime);
+                        Thread.Sleep(SleepTime);
                         continue;
                     }
                     this.Invoke(new Action(() =>
@@ -271,7 +271,7 @@ namespace Matrix220
                     }));
                     this.Invoke(new Action(() =>
                     {
-                        foreach (FileInfo d in dirInfo)
+                        foreach (FileInfo d in files)
                         {
                             // Inserting each name at index 0 reverses the GetFiles order, so the
                             // last file returned ends up on top.
@@ -297,10 +297,10 @@ namespace Matrix220
                         }));
                     }
                 }
-                Pass = true;
-                dirlast = dirInfo;
+                listedBefore = true;
+                lastFiles = files;
 
-                Thread.Sleep(ShowTime);
+                Thread.Sleep(SleepTime);
             }
         }
 

@@ -190,8 +190,8 @@ namespace Matrix220
         private void Matrix_Image()
         {
             int sleeptime = 200;
-            bool Flag1 = false;
-            bool Flag2 = false;
+            bool listedBefore = false;
+            bool unchanged = false;
             string IMAGE6_path = matrix220.IMAGE6_Path;
             DirectoryInfo dir = null;
             FileInfo[] files = null, files_temp = null;
@@ -215,35 +215,35 @@ namespace Matrix220
                 // An empty folder counts as unchanged unless the last pass listed files, so the
                 // list is cleared when all files are removed.
                 if (files.Length == 0)
-                    Flag2 = files_temp == null || files_temp.Length == 0;
+                    unchanged = files_temp == null || files_temp.Length == 0;
 
-                // The list is rebuilt only when Flag2 is false, i.e. the count or any name at the
-                // same index differs from the previous pass. Flag1 stays false on the first pass,
-                // so the first listing is always shown unless the folder is empty.
+                // The list is rebuilt only when unchanged is false, i.e. the count or any name at
+                // the same index differs from the previous pass. listedBefore stays false on the
+                // first pass, so the first listing is always shown unless the folder is empty.
                 for (int i = 0; i < files.Length; i++)
                 {
-                    if (Flag1)
+                    if (listedBefore)
                     {
                         if (files.Length != files_temp.Length)
                         {
-                            Flag2 = false;
+                            unchanged = false;
                             break;
                         }
                         else
                         {
                             if (files[i].Name == files_temp[i].Name)
                             {
-                                Flag2 = true;
+                                unchanged = true;
                             }
                             else
                             {
-                                Flag2 = false;
+                                unchanged = false;
                                 break;
                             }
                         }
                     }
                 }
-                if (Flag2==false)
+                if (unchanged==false)
                 {
                     // While the window is hidden by the close button the list is not refreshed,
                     // but files_temp is not updated either, so the change is still detected after
@@ -283,7 +283,7 @@ namespace Matrix220
                     }
 
                 }
-                Flag1 = true;
+                listedBefore = true;
                 files_temp = files;
                 Exit_Sleep:
                 Thread.Sleep(sleeptime);
@@ -296,14 +296,14 @@ namespace Matrix220
             string filename = listBox_Matrix.SelectedItem.ToString();
             string src_path = matrix220.IMAGE6_Path + "\\" + filename;
             Bitmap bmp_src = null;
-            string res_RGV = null;
+            string result = null;
             // The fifth '_'-separated part of the file name, e.g. "a_b_c_d_000.bmp", decides the
-            // colour: "000.bmp" marks the read red, anything else green. With fewer parts res_RGV
+            // colour: "000.bmp" marks the read red, anything else green. With fewer parts result
             // stays null and ToLower throws inside the next try, so no colour is set.
-            string[] Split_ = filename.Split(new Char[] { '_' });
+            string[] fields = filename.Split(new Char[] { '_' });
             try
             {
-                res_RGV = Split_[4];
+                result = fields[4];
             }
             catch (Exception ex)
             {
@@ -326,7 +326,7 @@ namespace Matrix220
                 img.Dispose();
                 pictureBox_Matrix.BackgroundImage?.Dispose();
                 pictureBox_Matrix.BackgroundImage = bmp_src;
-                if (res_RGV.ToLower() == "000.bmp")
+                if (result.ToLower() == "000.bmp")
                 {
                     groupBox_Matrix.BackColor = Color.Red;
                 }

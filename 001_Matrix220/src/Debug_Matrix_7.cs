@@ -336,13 +336,13 @@ namespace Matrix220
             {
                 // The whole file is copied into memory and decoded from there, so the file handle
                 // can be closed and the camera is not blocked from writing to that folder.
-                FileStream logo = File.OpenRead(image_path);
-                int lengthlogo = 0;
-                lengthlogo = (int)logo.Length;
-                byte[] logm = new byte[lengthlogo];
-                logo.Read(logm, 0, lengthlogo);
-                logo.Close();
-                Image img = Image.FromStream(new MemoryStream(logm));
+                FileStream image_file = File.OpenRead(image_path);
+                int image_length = 0;
+                image_length = (int)image_file.Length;
+                byte[] image_bytes = new byte[image_length];
+                image_file.Read(image_bytes, 0, image_length);
+                image_file.Close();
+                Image img = Image.FromStream(new MemoryStream(image_bytes));
 
                 // The image is copied into a new Bitmap before it is shown in the picture box.
                 Image_bitmap = new Bitmap(img);

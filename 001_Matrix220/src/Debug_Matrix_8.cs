@@ -111,7 +111,7 @@ namespace Matrix220
             // is rewritten.
             string[] inittext = new string[64];
 
-            string str1Temp = matrix220.IMAGE8_Path;
+            string IMGPath = matrix220.IMAGE8_Path;
 
             string path = Application.StartupPath + "\\config.ini";
             StreamReader objReader1 = new StreamReader(path);
@@ -129,7 +129,7 @@ namespace Matrix220
                     // "IMAGE8_path" exactly, case included.
                     if (inittext[i1].Split('=')[0] == "IMAGE8_path")
                     {
-                        inittext[i1] = "IMAGE8_path" + "=" + str1Temp;
+                        inittext[i1] = "IMAGE8_path" + "=" + IMGPath;
                     }
                 }
 
@@ -194,9 +194,9 @@ namespace Matrix220
         /// </summary>
         private void Matrix_Image()
         {
-            int i10ms = 200;                                 //等待刷新数据的时间，默认200ms
+            int WaitTime = 200;                              //等待刷新数据的时间，默认200ms
             bool FirstFiles = false;                         //第一次找到文件
-            bool NewFiles = false;                           //新文件
+            bool unchanged = false;                          //文件未变化
 
             // The path is read again on each pass, so a folder picked later is watched at once.
             string PathTemp = matrix220.IMAGE8_Path;         //读取图片保存路径          
@@ -212,29 +212,29 @@ namespace Matrix220
                     theFolder = new DirectoryInfo(PathTemp);
                     files = theFolder.GetFiles();
                     //遍历文件夹
-                    i10ms = 200;
+                    WaitTime = 200;
                 }
                 catch (Exception ex)
                 {
                     matrix220.ShowData("Error：" + ex.Message, Color.Red);
                     // An unreadable folder backs off to 30000 ms per wait before retrying, instead
                     // of 200 ms.
-                    i10ms = 30000;
+                    WaitTime = 30000;
                     goto loop;
                 }
                 #endregion
                 // A second sleep at the end of the loop means each normal pass waits twice the
                 // interval, 400 ms in total.
-                Thread.Sleep(i10ms);
+                Thread.Sleep(WaitTime);
                 // An empty folder marks "no change" unless the last scan found files, so the list
                 // is cleared when the last file disappears.
                 if (files.Length == 0)
                 {
-                    NewFiles = filesTemp == null || filesTemp.Length == 0;
+                    unchanged = filesTemp == null || filesTemp.Length == 0;
                 }
                 for (int i1 = 0; i1 < files.Length; i1++)
                 {
-                    // On the first pass filesTemp is null, NewFiles stays false, and the list is
+                    // On the first pass filesTemp is null, unchanged stays false, and the list is
                     // always filled.
                     if (FirstFiles)
                     {
@@ -242,21 +242,21 @@ namespace Matrix220
                         // compare names in GetFiles order.
                         if (files.Length != filesTemp.Length)
                         {
-                            NewFiles = false;
+                            unchanged = false;
                             break;
                         }
                         if (files[i1].Name == filesTemp[i1].Name)
                         {
-                            NewFiles = true;
+                            unchanged = true;
                         }
                         else
                         {
-                            NewFiles = false;
+                            unchanged = false;
                             break;
                         }
                     }
                 }
-                if (!NewFiles)
+                if (!unchanged)
                 {
                     // A hidden window skips list updates and the snapshot below, so the change is
                     // shown once the window is shown again.
@@ -297,7 +297,7 @@ namespace Matrix220
                 FirstFiles = true;
                 filesTemp = files;
             loop:
-                Thread.Sleep(i10ms);
+                Thread.Sleep(WaitTime);
             }
         }
 
