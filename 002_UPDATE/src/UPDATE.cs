@@ -29,7 +29,7 @@ namespace UPDATE
         string AlarmName;
         string AlarmVersion;
         string SoftName;
-        string NewVerision;
+        string NewVersion;
         string ProCode;
 
         //卸载安装文件配置
@@ -38,7 +38,7 @@ namespace UPDATE
         readonly string win_MSI_setup = @"C:\Windows\System32\msiexec.exe";
         string Password;
 
-        int FileOvrd;
+        int FileReceived;
         int ListBoxItemCount;
         bool Uninstalled;
 
@@ -313,9 +313,9 @@ namespace UPDATE
                     break;
                 }
 
-                NewVerision = Command;
+                NewVersion = Command;
 
-                if (NewVerision == AlarmVersion)
+                if (NewVersion == AlarmVersion)
                 {
                     //不进入更新
                     try
@@ -329,7 +329,7 @@ namespace UPDATE
                     }
                     break;
                 }
-                else if (Convert.ToDouble(NewVerision) - Convert.ToDouble(AlarmVersion) <= 0)
+                else if (Convert.ToDouble(NewVersion) - Convert.ToDouble(AlarmVersion) <= 0)
                 {
                     //不进入更新
                     try
@@ -345,8 +345,8 @@ namespace UPDATE
                 }
 
                 //开始通讯接收数据
-                ShowData("发现新版本[" + NewVerision + "]即将自动更新！");
-                SaveData("发现新版本[" + NewVerision + "]即将自动更新！");
+                ShowData("发现新版本[" + NewVersion + "]即将自动更新！");
+                SaveData("发现新版本[" + NewVersion + "]即将自动更新！");
 
                 Thread.Sleep(200);
                 //通知服务器端
@@ -390,7 +390,7 @@ namespace UPDATE
                 ShowSpeed.IsBackground = true;
                 ShowSpeed.Start();
 
-                FileOvrd = 0;
+                FileReceived = 0;
 
                 //开始传输数据
                 int x = FileLength / 1024;
@@ -444,7 +444,7 @@ namespace UPDATE
 
                     //复制数据
                     Array.Copy(RecData, 0, NewAlarm, st, sz);
-                    FileOvrd = i;
+                    FileReceived = i;
                 }
 
                 if (TransferError)
@@ -559,7 +559,7 @@ namespace UPDATE
 
 
                             //重试时旧软件已卸载
-                            if (Uninstalled || UnitallFile(AlarmPath, ProCode) == true)
+                            if (Uninstalled || UninstallFile(AlarmPath, ProCode) == true)
                             {
                                 Uninstalled = true;
                                 ShowData("软件卸载成功！");
@@ -633,33 +633,33 @@ namespace UPDATE
         //显示数据传输速度
         private void ShowFileSpeed()
         {
-            int BILISTBOXSIX = 0;
+            int ItemCount = 0;
             int z = 0;
-            int OVRDFILE = 0;
-            int OVRDFILE1 = 0;
-            int OVRDFILETIME = 0;
+            int ReceivedSample = 0;
+            int ReceivedSample1 = 0;
+            int Speed = 0;
             
             Thread.Sleep(1000);
             do
             {
                 if (z == 0)
                 {
-                    OVRDFILE = FileOvrd;
+                    ReceivedSample = FileReceived;
                     z = z + 1;
                 }
                 else
                 {
-                    OVRDFILE1 = FileOvrd;
+                    ReceivedSample1 = FileReceived;
                     z = z - 1;
                 }
 
-                OVRDFILETIME = Math.Abs(OVRDFILE - OVRDFILE1);
+                Speed = Math.Abs(ReceivedSample - ReceivedSample1);
 
                 this.Invoke(new Action(() =>
                 {
-                    ListBox_update.Items.Add("传输已完成：[" + FileOvrd.ToString() + "kb]    速度：[" + OVRDFILETIME.ToString() + "kb/s]");
-                    BILISTBOXSIX = ListBox_update.Items.Count;
-                    ListBoxItemCount = BILISTBOXSIX;
+                    ListBox_update.Items.Add("传输已完成：[" + FileReceived.ToString() + "kb]    速度：[" + Speed.ToString() + "kb/s]");
+                    ItemCount = ListBox_update.Items.Count;
+                    ListBoxItemCount = ItemCount;
                 }));
 
                 //BILISTBOX滚动条到最后显示
@@ -673,7 +673,7 @@ namespace UPDATE
                 //移除最后一条
                 this.Invoke(new Action(() =>
                 {
-                    ListBox_update.Items.RemoveAt(BILISTBOXSIX - 1);
+                    ListBox_update.Items.RemoveAt(ItemCount - 1);
                 }));
 
                 //BILISTBOX滚动条到最后显示
@@ -862,7 +862,7 @@ namespace UPDATE
         //读取命令头
         private string ConvertRec_Head(byte[] Value)//代码接收与解码架构层
         {
-            int SendData_CommandHead = (Int32)Value[0] + (Int32)Value[1] + (Int32)Value[2] + (Int32)Value[3];
+            int SendData_CommandHead = Value[0] + Value[1] + Value[2] + Value[3];
 
             //命令头处理
             byte[] ConvertResult_CommandHead = new byte[SendData_CommandHead];
@@ -875,7 +875,7 @@ namespace UPDATE
         //读取命令尾
         private string ConvertRec_Tail(byte[] Value)
         {
-            int SendData_CommandTail = (Int32)Value[1020] + (Int32)Value[1021] + (Int32)Value[1022] + (Int32)Value[1023];
+            int SendData_CommandTail = Value[1020] + Value[1021] + Value[1022] + Value[1023];
 
             //命令尾处理
             byte[] ConvertResult_CommandTail = new byte[SendData_CommandTail];
@@ -1271,7 +1271,7 @@ namespace UPDATE
 
         #region"软件安装与卸载"
         //文件卸载
-        private bool UnitallFile(string SoftFilePath, string ProCode)
+        private bool UninstallFile(string SoftFilePath, string ProCode)
         {
             int FileRework = 0;
             if (!File.Exists(SoftFilePath))
